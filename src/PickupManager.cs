@@ -329,7 +329,7 @@ public class PickupManager : MonoBehaviour
     {
         // Coins count only while no ability runs and one is assigned. Counting continues past the
         // target, and only the exact hit plays the sound.
-        if (pickupAbilityInUse == Pickup.ePickupType.none && ct == Coin.eCoinType.normal && actPickupAbility != Pickup.ePickupType.none)
+        if (pickupAbilityInUse == Pickup.ePickupType.none && ct == Coin.eCoinType.coin && actPickupAbility != Pickup.ePickupType.none)
         {
             actCoinNumber++;
             pickupAbilityGUI.SetFillingProgress(actCoinNumber / (float)coinNumberForPickupAbility);

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// The type of Food's unused target field; nothing calls into it.
+/// </summary>
+public class FoodFeeder : MonoBehaviour {
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Events counted per session by StatisticsCollector.
+/// </summary>
+public enum Statistics { DeathByTrap, FoodPickup }

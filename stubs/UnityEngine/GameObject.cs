@@ -1,0 +1,152 @@
+// Stand-in for the Unity engine API: GameObject.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> comps = new List<Component>();
+        internal bool activeSelf_ = true;
+        internal bool asset;
+        internal bool dontDestroy;
+        readonly Transform tr;
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            tr = new Transform();
+            tr.go = this;
+            comps.Add(tr);
+            Engine.objects.Add(this);
+            foreach (Type t in components) AddComponent(t);
+        }
+
+        public Transform transform { get { return tr; } }
+        public GameObject gameObject { get { return this; } }
+        public int layer { get; set; }
+        public string tag { get; set; } = "Untagged";
+        public bool activeSelf { get { return activeSelf_; } }
+        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+
+        public bool activeInHierarchy
+        {
+            get {
+                for (GameObject g = this; ; ) {
+                    if (!g.activeSelf_ || g.destroyed) return false;
+                    Transform p = g.tr.parentT;
+                    if (p == null) return !g.asset;
+                    g = p.go;
+                }
+            }
+        }
+
+        public void SetActive(bool value)
+        {
+            if (activeSelf_ == value) return;
+            activeSelf_ = value;
+            Engine.Refresh(this);
+        }
+
+        public Component AddComponent(Type type)
+        {
+            var c = (Component)Activator.CreateInstance(type, true);
+            c.go = this;
+            comps.Add(c);
+            Engine.Register(c);
+            Engine.Sync(c, activeInHierarchy);
+            return c;
+        }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in comps) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
+            return null;
+        }
+
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+
+        public T[] GetComponents<T>()
+        {
+            var list = new List<T>();
+            foreach (Component c in comps) if (c is T t && !c.destroyed) list.Add(t);
+            return list.ToArray();
+        }
+
+        public Component GetComponentInChildren(Type type)
+        {
+            if (!activeInHierarchy) return null;
+            Component c = GetComponent(type);
+            if (c != null) return c;
+            foreach (Transform child in tr.children) {
+                c = child.go.GetComponentInChildren(type);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
+        public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
+
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            var list = new List<T>();
+            Collect(list, includeInactive);
+            return list.ToArray();
+        }
+
+        void Collect<T>(List<T> list, bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) return;
+            foreach (Component c in comps) if (c is T t && !c.destroyed) list.Add(t);
+            foreach (Transform child in tr.children) child.go.Collect(list, includeInactive);
+        }
+
+        public void SendMessage(string methodName) { SendMessage(methodName, null); }
+
+        public void SendMessage(string methodName, object value)
+        {
+            foreach (Component c in comps.ToArray()) {
+                if (c is MonoBehaviour mb && !c.destroyed) Engine.Call(mb, Engine.Lookup(c.GetType(), methodName, value == null ? null : value.GetType()), value);
+            }
+        }
+
+        public void SampleAnimation(AnimationClip clip, float time)
+        {
+            // Placeholder clips carry no curves, so sampling leaves the pose as it is.
+        }
+
+        public static GameObject Find(string name)
+        {
+            foreach (GameObject g in Engine.objects) if (!g.destroyed && g.name == name && g.activeInHierarchy) return g;
+            return null;
+        }
+
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var g = new GameObject(type.ToString());
+            g.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
+            g.AddComponent<MeshRenderer>();
+            switch (type) {
+                case PrimitiveType.Sphere: g.AddComponent<SphereCollider>(); break;
+                case PrimitiveType.Capsule: case PrimitiveType.Cylinder: g.AddComponent<CapsuleCollider>(); break;
+                case PrimitiveType.Cube: g.AddComponent<BoxCollider>(); break;
+                default: g.AddComponent<MeshCollider>(); break;
+            }
+            return g;
+        }
+
+        public Collider collider { get { return GetComponent<Collider>(); } }
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
+        public Camera camera { get { return GetComponent<Camera>(); } }
+        public Animation animation { get { return GetComponent<Animation>(); } }
+        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+    }
+}

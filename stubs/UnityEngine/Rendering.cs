@@ -1,0 +1,129 @@
+// Stand-in for the Unity engine API: renderers, meshes, materials, textures (no drawing) and visibility.
+using System;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        internal bool enabledFlag = true;
+        [NonSerialized] internal bool visible;
+        public bool enabled { get { return enabledFlag; } set { enabledFlag = value; } }
+        public Material sharedMaterial;
+        public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
+        public Material[] sharedMaterials
+        {
+            get { return sharedMaterial == null ? new Material[0] : new[] { sharedMaterial }; }
+            set { sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
+        }
+        public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
+        public bool castShadows = true;
+        public bool receiveShadows = true;
+        public bool isVisible { get { return visible; } }
+
+        public Bounds bounds
+        {
+            get {
+                MeshFilter f = GetComponent<MeshFilter>();
+                Mesh m = this is SkinnedMeshRenderer s ? s.sharedMesh : f != null ? f.sharedMesh : null;
+                Vector3 size = m != null && m.bounds.size != Vector3.zero ? m.bounds.size : Vector3.one;
+                return new Bounds(transform.position, Vector3.Scale(size, transform.lossyScale));
+            }
+        }
+
+        // Sends OnBecameVisible/OnBecameInvisible, even to disabled scripts, when a camera starts or stops seeing a renderer.
+        internal static void VisibilityPass()
+        {
+            Camera[] cams = Camera.allCameras;
+            foreach (Renderer r in Engine.renderers.ToArray()) {
+                if (r.destroyed) continue;
+                bool was = r.visible, now = false;
+                if (r.enabledFlag && r.go.activeInHierarchy) {
+                    Bounds b = r.bounds;
+                    foreach (Camera c in cams) if ((c.cullingMask & (1 << r.go.layer)) != 0 && c.Sees(b)) { now = true; break; }
+                }
+                if (was == now) continue;
+                r.visible = now;
+                foreach (Component c in r.go.comps.ToArray()) {
+                    if (c is MonoBehaviour mb && !c.destroyed && c.awoken) {
+                        Engine.Messages m = Engine.Of(mb.GetType());
+                        Engine.Call(mb, now ? m.Visible : m.Invisible);
+                    }
+                }
+            }
+        }
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+        public Mesh sharedMesh;
+    }
+
+    public class LineRenderer : Renderer
+    {
+        Vector3[] positions = new Vector3[2];
+        public bool useWorldSpace = true;
+        public void SetVertexCount(int count) { Array.Resize(ref positions, count); }
+        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+        public Vector3 GetPosition(int index) { return positions[index]; }
+    }
+
+    public class MeshFilter : Component
+    {
+        public Mesh sharedMesh;
+        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
+    }
+
+    public class TextMesh : Component
+    {
+        public string text = "";
+        public Color color;
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+    }
+
+    public class Material : Object
+    {
+        public Shader shader;
+        public Color color;
+        public Texture mainTexture;
+        public Vector2 mainTextureOffset;
+        public Vector2 mainTextureScale = new Vector2(1f, 1f);
+
+        public Material(Shader shader) { this.shader = shader; }
+
+        public Material(Material source)
+        {
+            name = source.name;
+            shader = source.shader;
+            color = source.color;
+            mainTexture = source.mainTexture;
+            mainTextureOffset = source.mainTextureOffset;
+            mainTextureScale = source.mainTextureScale;
+        }
+    }
+
+    public class Mesh : Object
+    {
+        public Bounds bounds;
+    }
+
+    public class Texture : Object
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
+    }
+}

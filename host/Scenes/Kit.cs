@@ -1,0 +1,68 @@
+using UnityEngine;
+
+// Building blocks shared by the scene builders. The engine wakes a scene only after its builder
+// returns, so every inspector field set here is in place before the first Awake.
+public static class Kit
+{
+	// A new GameObject named name under parent (a scene root without one).
+	public static GameObject Obj(string name, Transform parent = null)
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+			go.transform.parent = parent;
+		return go;
+	}
+
+	// A new object named name under parent carrying a new component T.
+	public static T Add<T>(string name, Transform parent = null) where T : Component
+	{
+		return Obj(name, parent).AddComponent<T>();
+	}
+
+	// A button named name showing text.
+	public static UIButton Button(string name, Transform parent, string text = "")
+	{
+		UIButton b = Add<UIButton>(name, parent);
+		b.Text = text;
+		return b;
+	}
+
+	// A label named name showing text.
+	public static SpriteText Label(string name, Transform parent, string text = "")
+	{
+		SpriteText t = Add<SpriteText>(name, parent);
+		t.Text = text;
+		return t;
+	}
+
+	// A 3D text named name showing text.
+	public static TextMesh Text(string name, Transform parent, string text = "")
+	{
+		TextMesh t = Add<TextMesh>(name, parent);
+		t.text = text;
+		return t;
+	}
+
+	// Blank placeholder art: clips of a length in seconds, a material, a mesh, a texture.
+	public static AnimationClip Clip(string name, float length = 1f) { return EngineDriver.MakeClip(name, length); }
+	public static AudioClip Sound(string name, float length = 1f) { return EngineDriver.MakeAudioClip(name, length); }
+	public static Material Mat(string name) { return new Material((Shader)null) { name = name }; }
+	public static Mesh Mesh(string name) { return new Mesh { name = name }; }
+	public static Texture2D Tex(string name) { return new Texture2D(1, 1) { name = name }; }
+
+	// A prefab asset root named name (never live; Instantiate gives live copies); build under it.
+	public static GameObject Prefab(string name) { return EngineDriver.MakePrefab(name); }
+
+	// The descendant of t named name (depth first), or null.
+	public static Transform Child(Transform t, string name)
+	{
+		foreach (Transform c in t) {
+			if (c.name == name)
+				return c;
+			Transform r = Child(c, name);
+			if (r != null)
+				return r;
+		}
+		return null;
+	}
+}

@@ -53,6 +53,7 @@ public class Raj : MonoBehaviour {
     float accelerationTime = 0f;
     Vector3 lastpos = Vector3.zero;
     int lastBoidCount = -1;
+    States lastFragmentState = States.Max;
 
     public Transform[] arrowFormation;
     public Transform[] heroFormation;
@@ -203,6 +204,10 @@ public class Raj : MonoBehaviour {
                 skillParticle.transform.localPosition = boids[i].transform.localPosition;
             }
         }
+
+        // Entering a save zone (Win fragments): while Gamelogic.RajInSaveZone the common bugs leave saved.
+        if (MapGenerator.Instance.CurrentFragmentState == States.Win && lastFragmentState != States.Win) Gamelogic.Instance.OnRajArrivedToSaveZone();
+        lastFragmentState = MapGenerator.Instance.CurrentFragmentState;
 
         accelerationTime += Time.deltaTime;
 

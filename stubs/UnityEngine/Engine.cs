@@ -65,7 +65,7 @@ namespace UnityEngine
         {
             if (m == null) return;
             try {
-                m.Invoke(b, m.GetParameters().Length == 0 ? noArgs : new[] { arg });
+                m.Invoke(b, arg == null ? noArgs : new[] { arg });
             } catch (TargetInvocationException e) {
                 Report(e.InnerException);
             }

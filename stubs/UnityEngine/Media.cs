@@ -194,7 +194,8 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
+        AudioClip clipRef;
+        public AudioClip clip { get { return clipRef; } set { Stop(); clipRef = value; } }
         public float volume = 1f;
         public float pitch = 1f;
         public int priority = 128;

@@ -9,7 +9,16 @@ namespace UnityEngine
         internal bool enabledFlag = true;
         public bool enabled { get { return enabledFlag; } set { enabledFlag = value; } }
         public bool isTrigger;
-        public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
+        public Rigidbody attachedRigidbody
+        {
+            get {
+                for (Transform t = transform; t != null; t = t.parent) {
+                    Rigidbody r = t.gameObject.rigidbody;
+                    if (r != null) return r;
+                }
+                return null;
+            }
+        }
 
         internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
         internal virtual Vector3 LocalExtents { get { return new Vector3(0.5f, 0.5f, 0.5f); } }
@@ -198,7 +207,15 @@ namespace UnityEngine
         static void Deliver(Collider self, Collider other, string kind)
         {
             if (!self.Live || !other.Live) return;
-            foreach (Component c in self.go.comps.ToArray()) {
+            Rigidbody body = self.attachedRigidbody;
+            Notify(self.go, other, kind);
+            if (body != null && body.go != self.go) Notify(body.go, other, kind);
+        }
+
+        // Trigger messages reach disabled scripts too.
+        static void Notify(GameObject g, Collider other, string kind)
+        {
+            foreach (Component c in g.comps.ToArray()) {
                 if (!(c is MonoBehaviour mb) || c.destroyed) continue;
                 Engine.Messages m = Engine.Of(mb.GetType());
                 Engine.Call(mb, kind == "enter" ? m.TriggerEnter : kind == "stay" ? m.TriggerStay : m.TriggerExit, other);

@@ -37,6 +37,7 @@ namespace UnityEngine
             foreach (Renderer r in Engine.renderers.ToArray()) {
                 if (r.destroyed) continue;
                 bool was = r.visible, now = false;
+                if (!Listens(r.go)) continue;
                 if (r.enabledFlag && r.go.activeInHierarchy) {
                     Bounds b = r.bounds;
                     foreach (Camera c in cams) if ((c.cullingMask & (1 << r.go.layer)) != 0 && c.Sees(b)) { now = true; break; }
@@ -50,6 +51,17 @@ namespace UnityEngine
                     }
                 }
             }
+        }
+
+        static bool Listens(GameObject g)
+        {
+            foreach (Component c in g.comps) {
+                if (c is MonoBehaviour mb) {
+                    Engine.Messages m = Engine.Of(mb.GetType());
+                    if (m.Visible != null || m.Invisible != null) return true;
+                }
+            }
+            return false;
         }
     }
 

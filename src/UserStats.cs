@@ -70,6 +70,9 @@ public static class UserStats
 	public static int settings_tutorial = 1;			// Default to having tutorial on as default
 	public static int settings_qualityHigh = 0;			// Default to fast!
 
+	// Boot: the saved stats load once, the first time anything touches UserStats.
+	static UserStats() { LoadStats(); }
+
 	/// <summary>
 	/// Overwrites every persisted field. Each default applies only when its key is absent. Session
 	/// fields are not loaded and keep their last values.

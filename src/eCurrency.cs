@@ -1,0 +1,5 @@
+public enum eCurrency
+{
+	coin,
+	gem
+}

@@ -1,0 +1,10 @@
+public enum eEarnCoinsItem
+{
+	dailyVideo,
+	sponsoredVideo,
+	gameOffers,
+	completeSurvey,
+	likeOnFB,
+	followOnTwitter,
+	subscribeOnYouTube
+}

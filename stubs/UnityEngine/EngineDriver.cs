@@ -27,6 +27,8 @@ namespace UnityEngine
             Physics.Clear();
             Social.Clear();
             PlayerPrefs.Clear();
+            PlayerPrefs.path = null;
+            SetScreen(800, 480);
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
             Errors.Clear();
             QuitRequested = false;

@@ -18,6 +18,7 @@ namespace UnityEngine
         public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return id; }
+        internal Object Copy() { return (Object)MemberwiseClone(); }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         public static implicit operator bool(Object o) { return !(o is null) && !o.destroyed; }
@@ -78,10 +79,10 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, bool placed, Vector3 position, Quaternion rotation)
         {
+            if (!original) throw new ArgumentException("The thing you want to instantiate is null.");
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
             if (src == null) {
-                if (original is null) throw new ArgumentException("The thing you want to instantiate is null.");
-                Object copy = (Object)typeof(Object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
+                Object copy = original.Copy();
                 copy.id = Object.NewId();
                 copy.name = original.name + "(Clone)";
                 return copy;

@@ -9,13 +9,24 @@ namespace UnityEngine
         [NonSerialized] internal bool visible;
         public bool enabled { get { return enabledFlag; } set { enabledFlag = value; } }
         public Material sharedMaterial;
-        public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
+        [NonSerialized] bool ownMaterial;
+
+        // The first read gives this renderer its own copy, as in Unity.
+        public Material material
+        {
+            get {
+                if (!ownMaterial && sharedMaterial != null) sharedMaterial = new Material(sharedMaterial) { name = sharedMaterial.name + " (Instance)" };
+                ownMaterial = true;
+                return sharedMaterial;
+            }
+            set { sharedMaterial = value; ownMaterial = true; }
+        }
         public Material[] sharedMaterials
         {
             get { return sharedMaterial == null ? new Material[0] : new[] { sharedMaterial }; }
             set { sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
         }
-        public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
+        public Material[] materials { get { return material == null ? new Material[0] : new[] { material }; } set { sharedMaterials = value; } }
         public bool castShadows = true;
         public bool receiveShadows = true;
         public bool isVisible { get { return visible; } }

@@ -98,6 +98,7 @@ namespace UnityEngine
             held.Clear(); pressed.Clear(); now.Clear(); before.Clear();
             fingerDown = beganPending = touchActive = false;
             current = new Touch[0];
+            mouse = Vector3.zero;
             acc = new Vector3(0f, 0f, -1f);
         }
 

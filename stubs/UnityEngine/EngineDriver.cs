@@ -69,9 +69,9 @@ namespace UnityEngine
 
         public static void PressKey(KeyCode key) { Input.pressed.Add(key); }
         public static void SetKey(KeyCode key, bool held) { if (held) Input.held.Add(key); else Input.held.Remove(key); }
-        public static void TouchDown(Vector2 screenPos) { Input.fingerDown = true; Input.fingerPos = screenPos; Input.beganPending = true; }
+        public static void TouchDown(Vector2 screenPos) { Input.fingerPos = screenPos; Input.beganPending = true; }
         public static void TouchMove(Vector2 screenPos) { Input.fingerPos = screenPos; }
-        public static void TouchUp() { Input.fingerDown = false; }
+        public static void TouchUp() { if (Input.beganPending || Input.touchActive) Input.endPending = true; }
         public static void SetAcceleration(Vector3 acc) { Input.acc = acc; }
 
         public static string PrefsPath

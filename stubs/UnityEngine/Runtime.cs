@@ -57,10 +57,10 @@ namespace UnityEngine
     {
         internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), pressed = new HashSet<KeyCode>();
         static HashSet<KeyCode> now = new HashSet<KeyCode>(), before = new HashSet<KeyCode>();
-        internal static bool fingerDown, beganPending;
+        internal static bool beganPending, endPending;
         internal static Vector2 fingerPos;
         internal static Vector3 acc = new Vector3(0f, 0f, -1f);
-        static bool touchActive;
+        internal static bool touchActive;
         static Vector2 lastPos;
         static Touch[] current = new Touch[0];
         static Vector3 mouse;
@@ -77,17 +77,17 @@ namespace UnityEngine
 
             TouchPhase phase;
             if (touchActive) {
-                if (fingerDown || beganPending) phase = fingerPos == lastPos ? TouchPhase.Stationary : TouchPhase.Moved;
-                else { phase = TouchPhase.Ended; touchActive = false; }
+                if (!endPending) phase = fingerPos == lastPos ? TouchPhase.Stationary : TouchPhase.Moved;
+                else { phase = TouchPhase.Ended; touchActive = endPending = false; }
             } else if (beganPending) {
                 phase = TouchPhase.Began;
                 touchActive = true;
+                beganPending = false;
                 lastPos = fingerPos;
             } else {
                 current = new Touch[0];
                 return;
             }
-            beganPending = false;
             current = new[] { new Touch { fingerId = 0, position = fingerPos, deltaPosition = fingerPos - lastPos, deltaTime = Time.deltaTime, tapCount = 1, phase = phase } };
             lastPos = fingerPos;
             mouse = new Vector3(fingerPos.x, fingerPos.y, 0f);
@@ -96,7 +96,7 @@ namespace UnityEngine
         internal static void Clear()
         {
             held.Clear(); pressed.Clear(); now.Clear(); before.Clear();
-            fingerDown = beganPending = touchActive = false;
+            beganPending = endPending = touchActive = false;
             current = new Touch[0];
             mouse = Vector3.zero;
             acc = new Vector3(0f, 0f, -1f);

@@ -69,6 +69,10 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type) { return Engine.FindObjects(type, false); }
 
+        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+
+        public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }
+
         public static Object[] FindSceneObjectsOfType(Type type) { return Engine.FindObjects(type, true); }
     }
 

@@ -73,7 +73,10 @@ namespace UnityEngine
 
         internal static void Report(Exception e)
         {
-            Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
+            string trace = e.StackTrace ?? "";
+            int cut = trace.IndexOf("   at InvokeStub_");
+            if (cut < 0) cut = trace.IndexOf("   at System.Reflection.");
+            Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + (cut < 0 ? trace : trace.Substring(0, cut)).TrimEnd());
         }
 
         internal static void Register(Component c)

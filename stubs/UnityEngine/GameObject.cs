@@ -43,6 +43,15 @@ namespace UnityEngine
             }
         }
 
+        // Active along the parent chain; unlike activeInHierarchy this holds inside prefabs too, for component searches.
+        internal bool ActiveChain
+        {
+            get {
+                for (GameObject g = this; g != null; g = g.tr.parentT?.go) if (!g.activeSelf_) return false;
+                return true;
+            }
+        }
+
         public void SetActive(bool value)
         {
             if (activeSelf_ == value) return;
@@ -79,7 +88,7 @@ namespace UnityEngine
 
         public Component GetComponentInChildren(Type type)
         {
-            if (!activeInHierarchy) return null;
+            if (!ActiveChain) return null;
             Component c = GetComponent(type);
             if (c != null) return c;
             foreach (Transform child in tr.children) {
@@ -96,13 +105,13 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
-            Collect(list, includeInactive);
+            if (includeInactive || ActiveChain) Collect(list, includeInactive);
             return list.ToArray();
         }
 
         void Collect<T>(List<T> list, bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) return;
+            if (!includeInactive && !activeSelf_) return;
             foreach (Component c in comps) if (c is T t && !c.destroyed) list.Add(t);
             foreach (Transform child in tr.children) child.go.Collect(list, includeInactive);
         }

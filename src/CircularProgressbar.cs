@@ -12,7 +12,7 @@ public class CircularProgressbar : MonoBehaviour {
         get { return value; }
         set {
             this.value = value;
-            label.Text = Mathf.RoundToInt(value * 100f) + "%";
+            label.Text = (int)(value * 100f) + "%";
         }
     }
 }

@@ -127,6 +127,14 @@ public class Bogyo : MonoBehaviour
 		}
 	}
 
+	// A bug of the flock that touches a food cube picks it up (Food.PickedUp has no other caller
+	// off the boost flight).
+	void OnTriggerEnter(Collider c)
+	{
+		Food food = c.GetComponent<Food>();
+		if (isAlive && food) food.PickedUp();
+	}
+
 	/// <summary>
 	/// Leaves the flock dead. With none the killing trap moves and destroys the body itself;
 	/// otherwise the body falls (a mine throws it up first, a cube holds it) and lies under

@@ -1,5 +1,446 @@
-// Placeholder: the builder of the MapGeneratorTest scene; its own helper replaces this file.
+using System.Collections.Generic;
+using Assets.Scripts;
+using UnityEngine;
+
+// The run scene MapGeneratorTest: Raj's flock with its mover and camera rig, the track generator
+// with its fragment prefabs, pickups, the HUD, the tutorial, light and sound. The track runs along
+// +z; a fragment's content is laid out in its own space (x across, z along) and streamed in from
+// the pool as the camera nears it. Traps and enemies come from RunTraps, camera rigs and toys from
+// RunToys.
 public static class RunScene
 {
-	public static void Build() { }
+	public const float TrackWidth = 80f;
+
+	// Layers: bugs on Raj (Invulnerability while invulnerable), coins, food, pickups and aliens on
+	// Coin, traps and enemies on Default, which invulnerable bugs pass through.
+	public static readonly int CoinLayer = LayerMask.NameToLayer("Coin");
+	public static readonly int BugLayer = LayerMask.NameToLayer("Raj");
+	public static readonly int InvulnerableLayer = LayerMask.NameToLayer("Invulnerability");
+	public const int TrapLayer = 0;
+
+	public static void Build()
+	{
+		int[][] apart = { new[] { BugLayer, BugLayer }, new[] { BugLayer, InvulnerableLayer }, new[] { InvulnerableLayer, InvulnerableLayer },
+			new[] { CoinLayer, CoinLayer }, new[] { CoinLayer, TrapLayer }, new[] { InvulnerableLayer, TrapLayer } };
+		foreach (int[] p in apart)
+			Physics.IgnoreLayerCollision(p[0], p[1]);
+
+		Audio();
+		GameObject moverGo = Kit.Obj("SplineMover");
+		SplineMover mover = moverGo.AddComponent<SplineMover>();
+		moverGo.AddComponent<Teleporter>();
+		IngameMenu menu = Hud();
+
+		Gamelogic logic = Kit.Add<Gamelogic>("Gamelogic");
+		logic.ingameMenu = menu;
+		GameObject gem = Gem("Crystal");
+		logic.heroCharacters = new Character[5];
+		for (int id = 0; id < 5; id++) {
+			logic.heroCharacters[id] = MenuScene.HeroPrefab(id);
+			logic.heroCharacters[id].crystalPrefab = gem;
+			logic.heroCharacters[id].gameObject.AddComponent<Teleporter>();
+		}
+		logic.commonCharacters = new[] { Bug("Bug1"), Bug("Bug2"), Bug("Bug3") };
+		logic.coinPrefab = CoinPrefab();
+		logic.foodPrefab = FoodPrefab();
+		logic.alienPrefab = AlienPrefab();
+		logic.bowlingBallPrefab = Kit.Prefab("BowlingBall");
+		Look(logic.bowlingBallPrefab.transform, "ball");
+
+		Raj raj = RajRig();
+		MapGenerator gen = Generator(raj, mover, logic, gem);
+
+		PickupManager pm = Kit.Add<PickupManager>("PickupManager");
+		pm.defaultPickupSpawnTime = 15f;
+		pm.pickupPrefabs = new Pickup[] {
+			PickupPrefab<CoinMagnet>("Magnet", Pickup.ePickupType.magnet),
+			PickupPrefab<Shield>("Shield", Pickup.ePickupType.shield),
+			PickupPrefab<SpeedBoostPickup>("Rocket", Pickup.ePickupType.speedBoost),
+			PickupPrefab<Bowling>("Bowling", Pickup.ePickupType.shoot)
+		};
+		((CoinMagnet)pm.pickupPrefabs[0]).EffectPrefab = Kit.Prefab("MagnetEffect");
+
+		Tutorial tut = Kit.Add<Tutorial>("Tutorial");
+		tut.fader = Anim(Kit.Obj("Fader", tut.transform), 1f, "fade");
+		Anim(Kit.Add<LightEffect>("LightEffect").gameObject, 0.5f, "darkFlash");
+		gen.kamuFAK = Kit.Add<KamuGrassGenerator>("Grass");
+		gen.kamuFAK.grassPrefab = Kit.Prefab("GrassTuft");
+		Look(gen.kamuFAK.grassPrefab.transform, "grass");
+		RunToys.Build();
+	}
+
+	// ---- the flock ----
+
+	// Raj with its mover controller, formations and effects; under it the camera rig.
+	static Raj RajRig()
+	{
+		GameObject go = Kit.Obj("Raj");
+		Raj raj = go.AddComponent<Raj>();
+		go.AddComponent<MoverController>();
+		go.AddComponent<TeleportManager>();
+		go.AddComponent<Teleporter>();
+		raj.FWD = Kit.Obj("FWD", go.transform).transform;
+		raj.skillParticle = Kit.Obj("SkillParticle", go.transform);
+		raj.shieldParticle = Kit.Obj("ShieldParticle", go.transform);
+		raj.magnetParticle = Kit.Obj("MagnetParticle", go.transform);
+		raj.rocketParticle = Kit.Obj("RocketParticle", go.transform);
+		raj.heroFormation = new Transform[3];
+		for (int i = 0; i < 3; i++) {
+			raj.heroFormation[i] = Kit.Obj("HeroPlace" + i, go.transform).transform;
+			raj.heroFormation[i].localPosition = new Vector3((i - 1) * 6f, 0f, 0f);
+		}
+		// an arrow pointing ahead: the leader at its tip, the others in pairs behind
+		raj.arrowFormation = new Transform[raj.maxBogyo];
+		for (int i = 0; i < raj.maxBogyo; i++) {
+			raj.arrowFormation[i] = Kit.Obj("ArrowPlace" + i, go.transform).transform;
+			int row = (i + 1) / 2;
+			raj.arrowFormation[i].localPosition = new Vector3(row * (i % 2 == 0 ? 4f : -4f), 0f, 10f - row * 5f);
+		}
+
+		Transform target = Kit.Obj("CamTarget", go.transform).transform;
+		Cam cam = Kit.Add<Cam>("Cam", go.transform);
+		cam.CamTarget = target;
+		cam.camPoses = new[] { Pose("Cam21", target, new Vector3(0f, 35f, -70f), 20f), Pose("Cam32", target, new Vector3(0f, 15f, -50f), 8f) };
+		Camera main = Kit.Add<Camera>("Main Camera", target);
+		main.farClipPlane = 1500f;
+		main.transform.localPosition = cam.camPoses[0].localPosition;
+		cam.cointarget = Kit.Obj("CoinTarget", main.transform).transform;
+		cam.cointarget.localPosition = new Vector3(-20f, 12f, 30f);
+		cam.pickuptarget = Kit.Add<FixedCam>("PickupTarget", main.transform);
+		return raj;
+	}
+
+	static Transform Pose(string name, Transform parent, Vector3 pos, float pitch)
+	{
+		Transform t = Kit.Obj(name, parent).transform;
+		t.localPosition = pos;
+		t.localRotation = Quaternion.Euler(pitch, 0f, 0f);
+		return t;
+	}
+
+	// A common bug prefab: the character, the bug itself (Bogyo), a trigger to touch things with,
+	// its model.
+	static Character Bug(string name)
+	{
+		GameObject go = Kit.Prefab(name);
+		Character c = go.AddComponent<Character>();
+		c.Name = name;
+		go.layer = BugLayer;
+		Bogyo b = go.AddComponent<Bogyo>();
+		Box(go, 4f);
+		go.AddComponent<Teleporter>();
+		b.visual = Kit.Obj("Visual", go.transform).transform;
+		Anim(b.visual.gameObject, 1f, "idle", "fly", "run", "attack");
+		Look(b.visual, "bug");
+		return c;
+	}
+
+	// ---- the track ----
+
+	static MapGenerator Generator(Raj raj, SplineMover mover, Gamelogic logic, GameObject gem)
+	{
+		List<MapFragment> easy = new List<MapFragment>(), hard = new List<MapFragment>(), tutorial = new List<MapFragment>();
+		GameObject coin = logic.coinPrefab, food = logic.foodPrefab;
+
+		MapFragment start = Fragment("Start", 200f, 0f, 100f);
+		Coins(start, coin, 0f, 120f, 6, 12f);
+
+		MapFragment f = Fragment("EasyCoins", 300f, 50f, 50f);
+		Coins(f, coin, 0f, 60f, 8, 12f);
+		Coins(f, coin, -20f, 180f, 6, 12f);
+		Coins(f, coin, 20f, 180f, 6, 12f);
+		easy.Add(f);
+		f = Fragment("EasyFood", 300f, 50f, 50f);
+		Coins(f, coin, 0f, 60f, 6, 12f);
+		Place(f, food, new Vector3(0f, 0f, 150f));
+		Coins(f, coin, 0f, 190f, 6, 12f);
+		easy.Add(f);
+		f = Fragment("EasyAliens", 300f, 50f, 50f);
+		Coins(f, coin, 0f, 60f, 6, 12f);
+		Aliens(f, new Vector3(-20f, 0f, 180f), new Vector3(20f, 0f, 220f));
+		Aliens(f, new Vector3(20f, 0f, 200f), new Vector3(-20f, 0f, 240f));
+		easy.Add(f);
+		f = Fragment("EasyGem", 300f, 50f, 50f);
+		Coins(f, coin, 0f, 60f, 6, 12f);
+		Place(f, gem, new Vector3(0f, 0f, 150f));
+		Coins(f, coin, 0f, 180f, 6, 12f);
+		easy.Add(f);
+
+		f = Fragment("HardZigzag", 300f, 30f, 30f);
+		for (int i = 0; i < 4; i++)
+			Coins(f, coin, i % 2 == 0 ? -20f : 20f, 40f + i * 60f, 4, 12f);
+		Place(f, food, new Vector3(0f, 0f, 270f));
+		hard.Add(f);
+		f = Fragment("HardAliens", 300f, 30f, 30f);
+		Coins(f, coin, 0f, 40f, 6, 12f);
+		for (int i = 0; i < 3; i++)
+			Aliens(f, new Vector3(-25f + i * 25f, 0f, 150f + i * 30f), new Vector3(25f - i * 25f, 0f, 200f + i * 30f));
+		hard.Add(f);
+		f = Fragment("HardFood", 300f, 30f, 30f);
+		Place(f, food, new Vector3(-20f, 0f, 100f));
+		Place(f, food, new Vector3(20f, 0f, 200f));
+		Coins(f, coin, 0f, 120f, 6, 12f);
+		hard.Add(f);
+
+		f = Fragment("TutorialSteer", 300f, 50f, 50f);
+		Coins(f, coin, -20f, 60f, 6, 12f);
+		Coins(f, coin, 20f, 180f, 6, 12f);
+		tutorial.Add(f);
+		f = Fragment("TutorialFood", 300f, 50f, 50f);
+		Place(f, food, new Vector3(0f, 0f, 150f));
+		tutorial.Add(f);
+		f = Fragment("TutorialAlien", 300f, 50f, 50f);
+		Aliens(f, new Vector3(-15f, 0f, 150f), new Vector3(15f, 0f, 200f));
+		tutorial.Add(f);
+
+		RunTraps.Build(logic, hard, tutorial);
+
+		MapGenerator gen = Kit.Add<MapGenerator>("MapGenerator");
+		gen.raj = raj;
+		gen.MinSaveZoneDist = 3000;
+		gen.MaxSaveZoneDist = 4500;
+		gen.StartFragment = start;
+		gen.EasyFragments = easy.ToArray();
+		gen.HardFragments = hard.ToArray();
+		gen.RelaxFragments = new[] { Fragment("Relax25", 25f, 0f, 0f), Fragment("Relax50", 50f, 0f, 0f), Fragment("Relax100", 100f, 0f, 0f), Fragment("Relax200", 200f, 0f, 0f) };
+		f = Fragment("Win1", 150f, 0f, 50f);
+		Coins(f, coin, 0f, 20f, 10, 12f);
+		MapFragment win2 = Fragment("Win2", 150f, 0f, 50f);
+		Coins(win2, coin, -15f, 20f, 10, 12f);
+		gen.WinFragments = new[] { f, win2 };
+		gen.SaveFragments = new[] { Fragment("SaveZone", 200f, 0f, 100f) };
+		gen.TutorialSequence = tutorial.ToArray();
+		gen.gameObject.AddComponent<SplineComposer>().mover = mover;
+		FragmentBasedAlgorithmParam param = gen.gameObject.AddComponent<FragmentBasedAlgorithmParam>();
+		string[] names = System.Enum.GetNames(typeof(FragmentDifficulty));
+		int[] counts = { 1, 8, 12, 1000, 1000, 1000, 1000, 1000 };
+		param.DifficultySettings = new DifficultyTable[names.Length];
+		for (int i = 0; i < names.Length; i++)
+			param.DifficultySettings[i] = new DifficultyTable { Name = names[i], FragmentCount = counts[i] };
+		return gen;
+	}
+
+	// A fragment prefab: a straight spline of the given length along z (a node every 25 units, each
+	// facing +z), its path renderers and an empty content list. Entrance and exit are the calm
+	// lengths at its ends that the states count before they put a relax piece between fragments.
+	public static MapFragment Fragment(string name, float length, float entrance, float exit)
+	{
+		GameObject go = Kit.Prefab(name);
+		MapFragment mf = go.AddComponent<MapFragment>();
+		mf.lengthOfEntrance = entrance;
+		mf.lengthOfExit = exit;
+		Spline s = go.AddComponent<Spline>();
+		s.width = TrackWidth;
+		int n = System.Math.Max(1, (int)System.Math.Round(length / 25f));
+		for (int i = 0; i <= n; i++) {
+			SplineNode node = Kit.Add<SplineNode>("Node" + i, go.transform);
+			node.transform.localPosition = new Vector3(0f, 0f, length * i / n);
+			node.transform.localRotation = Quaternion.Euler(0f, -90f, 0f);
+			s.nodes.Add(node);
+		}
+		s.path_renderer = Look(go.transform, "path");
+		s.pathEdge_renderer = Look(go.transform, "pathEdge");
+		CachedFragment cf = go.AddComponent<CachedFragment>();
+		cf.posList = new List<Vector3>();
+		cf.rotList = new List<Quaternion>();
+		cf.scaleList = new List<Vector3>();
+		return mf;
+	}
+
+	// Adds a pooled instance of prefab at pos (fragment space) to the fragment's content, kept in
+	// order of z as the fragment streams it in.
+	public static void Place(MapFragment f, GameObject prefab, Vector3 pos)
+	{
+		CachedFragment cf = f.GetComponent<CachedFragment>();
+		int i = cf.posList.Count;
+		while (i > 0 && cf.posList[i - 1].z > pos.z)
+			i--;
+		cf.Prefabs.Insert(i, prefab);
+		cf.posList.Insert(i, pos);
+		cf.rotList.Insert(i, Quaternion.identity);
+		cf.scaleList.Insert(i, Vector3.one);
+	}
+
+	// A row of count coins along z at x, step apart, from z.
+	public static void Coins(MapFragment f, GameObject coin, float x, float z, int count, float step)
+	{
+		for (int i = 0; i < count; i++)
+			Place(f, coin, new Vector3(x, 0f, z + i * step));
+	}
+
+	// An alien path from a to b (fragment space) in the fragment; the path takes its alien from the
+	// pool when the fragment comes into use.
+	public static void Aliens(MapFragment f, Vector3 a, Vector3 b)
+	{
+		AlienWaypoints aw = Kit.Add<AlienWaypoints>("AlienPath", f.transform);
+		aw.waypoints = new Transform[2];
+		for (int i = 0; i < 2; i++) {
+			aw.waypoints[i] = Kit.Obj("Waypoint" + i, aw.transform).transform;
+			aw.waypoints[i].position = i == 0 ? a : b;
+			aw.waypoints[i].localScale = new Vector3(3f, 1f, 1f);
+		}
+	}
+
+	// ---- track content ----
+
+	static GameObject CoinPrefab()
+	{
+		GameObject go = Kit.Prefab("Coin");
+		go.AddComponent<Coin>().coinType = Coin.eCoinType.coin;
+		Box(go, 6f);
+		Look(Kit.Obj("Visual", go.transform).transform, "coin");
+		return go;
+	}
+
+	static GameObject Gem(string name)
+	{
+		GameObject go = Kit.Prefab(name);
+		go.AddComponent<Coin>().coinType = Coin.eCoinType.gem;
+		Box(go, 6f);
+		Transform v = Kit.Obj("Visual", go.transform).transform;
+		Anim(Look(v, "gem").gameObject, 1f, "spin");
+		return go;
+	}
+
+	static GameObject FoodPrefab()
+	{
+		GameObject go = Kit.Prefab("Food");
+		go.layer = CoinLayer;
+		Food food = go.AddComponent<Food>();
+		Box(go, 8f);
+		food.visualAnimation = Anim(Kit.Obj("Cube", go.transform), 1f, "hover");
+		Look(food.visualAnimation.transform, "cube");
+		food.ps = Kit.Add<ParticleSystem>("Burst", go.transform);
+		return go;
+	}
+
+	static GameObject AlienPrefab()
+	{
+		GameObject go = Kit.Prefab("Alien");
+		go.layer = CoinLayer;
+		Alien a = go.AddComponent<Alien>();
+		Box(go, 8f);
+		a.visual = Kit.Obj("Visual", go.transform).transform;
+		a.anims = Anim(a.visual.gameObject, 1f, "idle", "run1", "run2", "killed");
+		Look(a.visual, "alien");
+		a.killerPivot = Kit.Obj("KillerPivot", go.transform).transform;
+		a.killerPivot.localPosition = new Vector3(0f, 2f, -3f);
+		a.goldMaterial = Kit.Mat("gold");
+		a.goldenCoinRewards = new[] { 5, 10, 25 };
+		a.goldenCoinProbabilityParams = new[] { 0.6f, 0.9f, 1f };
+		return go;
+	}
+
+	static Pickup PickupPrefab<T>(string name, Pickup.ePickupType type) where T : Pickup
+	{
+		GameObject go = Kit.Prefab(name);
+		go.layer = CoinLayer;
+		T p = go.AddComponent<T>();
+		p.PickupType = type;
+		p.DefaultDuration = 10f;
+		p.DefaultCoinNumberForAbility = 40;
+		Box(go, 8f);
+		Look(Anim(Kit.Obj("Visual", go.transform), 1f, "float").transform, name);
+		return p;
+	}
+
+	// ---- the HUD ----
+
+	// The HUD on the GUI camera: pause menu, save-me panel, labels, pickup timers, the ability
+	// button and the icons of the active pre-run boosters.
+	static IngameMenu Hud()
+	{
+		GameObject go = Kit.Obj("GUI Camera");
+		go.AddComponent<Camera>().depth = 1f;
+		IngameMenu m = go.AddComponent<IngameMenu>();
+		Transform t = go.transform;
+		m.pauseButton = Kit.Button("PauseButton", t, "II");
+		m.pauseMenu = Kit.Obj("PauseMenu", t);
+		m.resumeButton = Kit.Button("ResumeButton", m.pauseMenu.transform, "Resume");
+		m.quitButton = Kit.Button("QuitButton", m.pauseMenu.transform, "Quit");
+		m.saveMePanel = Kit.Obj("SaveMePanel", t);
+		m.SaveMeButton = Kit.Button("SaveMeButton", m.saveMePanel.transform, "Save me");
+		m.saveMeTimeLabel = Kit.Label("SaveMeTime", m.saveMePanel.transform);
+		m.saveMePriceLabel = Kit.Label("SaveMePrice", m.saveMePanel.transform);
+		m.respawnIcon = Kit.Label("RespawnIcon", t, "respawn").gameObject;
+		m.speedLabel = Kit.Label("Speed", t);
+		m.coinsLabel = Kit.Label("Coins", t);
+		m.gemsLabel = Kit.Label("Gems", t);
+		m.scoreMultiplierLabel = Kit.Label("ScoreMultiplier", t);
+		m.nextSaveZoneLabel = Kit.Label("NextSaveZone", t);
+		m.infoLabel = Kit.Label("Info", t);
+		m.countdownLabel = Kit.Label("Countdown", t);
+		m.leaderLabel = Kit.Label("Leader", t);
+		m.popupLabel = Kit.Label("Popup", t);
+
+		m.pickupGUI = Kit.Add<PickupGUI>("PickupGUI", t);
+		m.pickupGUI.transform.localPosition = new Vector3(350f, 200f, 10f);
+		m.pickupGUI.shield = Bar("ShieldTime", m.pickupGUI.transform);
+		m.pickupGUI.magnet = Bar("MagnetTime", m.pickupGUI.transform);
+		m.pickupGUI.rocket = Bar("RocketTime", m.pickupGUI.transform);
+		m.pickupGUI.shoot = Bar("ShootTime", m.pickupGUI.transform);
+		m.pickupAbilityGUI = Kit.Add<PickupAbilityGUI>("PickupAbilityGUI", t);
+		m.pickupAbilityGUI.button = Kit.Button("AbilityButton", m.pickupAbilityGUI.transform);
+		m.pickupAbilityGUI.progressbar = Bar("AbilityFill", m.pickupAbilityGUI.transform);
+
+		IngameBoostersGUI b = Kit.Add<IngameBoostersGUI>("IngameBoostersGUI", t);
+		b.startPos = Kit.Obj("StartPos", b.transform).transform;
+		b.headStartIcon = Kit.Label("HeadStartIcon", b.transform, "head start").gameObject;
+		b.goldenAlienIcon = Kit.Label("GoldenAlienIcon", b.transform, "golden alien").gameObject;
+		b.tripleCoinIcon = Kit.Label("TripleCoinIcon", b.transform, "coins x3").gameObject;
+		b.scoreBoostIcon = Kit.Label("ScoreBoostIcon", b.transform, "score boost").gameObject;
+		b.powerupBoostIcon = Kit.Label("PowerupBoostIcon", b.transform, "power-up boost").gameObject;
+		b.relayHeroIcon = Kit.Label("RelayHeroIcon", b.transform, "relay hero").gameObject;
+		return m;
+	}
+
+	// A circular progress bar whose label (named name) shows its fill.
+	static CircularProgressbar Bar(string name, Transform parent)
+	{
+		CircularProgressbar bar = Kit.Add<CircularProgressbar>(name + "Bar", parent);
+		bar.label = Kit.Label(name, bar.transform);
+		return bar;
+	}
+
+	// ---- small parts ----
+
+	// The sounds of a run, one SoundEffect per AudioManager.SFX with a silent clip; flap and run
+	// loop while the flock flies or runs.
+	static void Audio()
+	{
+		Transform t = Kit.Add<AudioManager>("AudioManager").transform;
+		foreach (AudioManager.SFX sfx in System.Enum.GetValues(typeof(AudioManager.SFX))) {
+			bool loop = sfx == AudioManager.SFX.flap || sfx == AudioManager.SFX.run || sfx == AudioManager.SFX.music;
+			SoundEffect se = Kit.Add<SoundEffect>(sfx.ToString(), t);
+			se.sfx = sfx;
+			se.clips = new AudioClip[] { Kit.Sound(sfx.ToString(), loop ? 30f : 0.5f) };
+			se.singleton = loop;
+		}
+	}
+
+	// A trigger box of the given edge length on go.
+	static void Box(GameObject go, float size)
+	{
+		BoxCollider c = go.AddComponent<BoxCollider>();
+		c.size = Vector3.one * size;
+		c.isTrigger = true;
+	}
+
+	// A blank model (mesh renderer) named "Model" under parent.
+	static Renderer Look(Transform parent, string material)
+	{
+		MeshRenderer r = Kit.Add<MeshRenderer>("Model", parent);
+		r.material = Kit.Mat(material);
+		return r;
+	}
+
+	// An Animation on go with blank clips of the given names and length; the first is its clip.
+	static Animation Anim(GameObject go, float length, params string[] clips)
+	{
+		Animation a = go.AddComponent<Animation>();
+		foreach (string c in clips)
+			a.AddClip(Kit.Clip(c, length), c);
+		a.clip = a[clips[0]].clip;
+		return a;
+	}
 }

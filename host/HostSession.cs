@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using UnityEngine;
 
@@ -14,30 +15,44 @@ public class HostSession
 	public HostSession(string prefsPath)
 	{
 		EngineDriver.Reset();
-		RestartStatics(typeof(UserStats).Assembly);
-		RestartStatics(typeof(UIButton).Assembly);
 		EngineDriver.PrefsPath = prefsPath;
+		RestartStatics(typeof(UIButton).Assembly, typeof(UserStats).Assembly);
 		EngineDriver.RegisterScene("CharacterSelector", MenuScene.Build);
 		EngineDriver.RegisterScene("MapGeneratorTest", RunScene.Build);
 		EngineDriver.RegisterScene("Results", ResultsScene.Build);
-		UserStats.LoadStats();
 		EngineDriver.LoadScene("CharacterSelector");
 		EngineDriver.Frame();
 	}
 
-	// A new process starts the game's statics over: clear them and rerun the static initialisers.
-	static void RestartStatics(Assembly asm)
+	// The game's and plug-ins' statics as a fresh process has them, taken at the first boot.
+	static List<KeyValuePair<FieldInfo, object>> fresh;
+
+	// A new process starts the statics over: each takes its fresh value again (collections as new
+	// copies), then UserStats loads the saved stats from the prefs file.
+	static void RestartStatics(params Assembly[] assemblies)
 	{
-		BindingFlags all = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-		Type[] types = asm.GetTypes();
-		foreach (Type t in types)
-			if (!t.ContainsGenericParameters)
-				foreach (FieldInfo f in t.GetFields(all))
-					if (!f.IsLiteral && !f.IsInitOnly)
-						f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-		foreach (Type t in types)
-			if (!t.ContainsGenericParameters && t.TypeInitializer != null)
-				t.TypeInitializer.Invoke(null, null);
+		if (fresh == null) {
+			fresh = new List<KeyValuePair<FieldInfo, object>>();
+			foreach (Assembly asm in assemblies) {
+				foreach (Type t in asm.GetTypes()) {
+					if (t.ContainsGenericParameters)
+						continue;
+					RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (!f.IsLiteral && !f.IsInitOnly)
+							fresh.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
+				}
+			}
+		}
+		foreach (KeyValuePair<FieldInfo, object> kv in fresh) {
+			object v = kv.Value;
+			if (v is Array a)
+				v = a.Clone();
+			else if (v is System.Collections.ICollection && v.GetType().IsGenericType)
+				v = Activator.CreateInstance(v.GetType(), v);
+			kv.Key.SetValue(null, v);
+		}
+		UserStats.LoadStats();
 	}
 
 	public string Execute(string commandLine)
@@ -46,41 +61,11 @@ public class HostSession
 		if (w.Length == 0)
 			return "";
 		try {
-			switch (w[0]) {
-			case "show": return Show();
-			case "stats": return Stats();
-			case "tap": return Tap(w[1]);
-			case "key":
-				EngineDriver.PressKey(Key(w[1]));
-				EngineDriver.Frame();
-				return "";
-			case "hold":
-				EngineDriver.SetKey(Key(w[1]), true);
-				EngineDriver.Run(F(w[2]));
-				EngineDriver.SetKey(Key(w[1]), false);
-				EngineDriver.Frame();
-				return "";
-			case "touch":
-				EngineDriver.TouchDown(new Vector2(F(w[1]), F(w[2])));
-				EngineDriver.Run(F(w[3]));
-				EngineDriver.TouchUp();
-				EngineDriver.Frame();
-				return "";
-			case "swipe": return Swipe(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4])), F(w[5]));
-			case "tilt":
-				EngineDriver.SetAcceleration(new Vector3(F(w[1]), 0f, -1f));
-				EngineDriver.Run(F(w[2]));
-				EngineDriver.SetAcceleration(new Vector3(0f, 0f, -1f));
-				return "";
-			case "wait":
-				EngineDriver.Run(F(w[1]));
-				return "";
-			case "quit":
-				PlayerPrefs.Save();
+			string output = Run(w);
+			// The game may quit by itself (Application.Quit).
+			if (EngineDriver.QuitRequested)
 				Ended = true;
-				return "bye\n";
-			}
-			return "error: unknown command " + w[0] + "\n";
+			return output;
 		}
 		catch (IndexOutOfRangeException) {
 			return "error: missing argument to " + w[0] + "\n";
@@ -90,6 +75,46 @@ public class HostSession
 		}
 		catch (ArgumentException) {
 			return "error: bad argument to " + w[0] + "\n";
+		}
+	}
+
+	string Run(string[] w)
+	{
+		switch (w[0]) {
+		case "show": return Show();
+		case "stats": return Stats();
+		case "tap": return Tap(w[1]);
+		case "key":
+			EngineDriver.PressKey(Key(w[1]));
+			EngineDriver.Frame();
+			return "";
+		case "hold":
+			EngineDriver.SetKey(Key(w[1]), true);
+			EngineDriver.Run(F(w[2]));
+			EngineDriver.SetKey(Key(w[1]), false);
+			EngineDriver.Frame();
+			return "";
+		case "touch":
+			EngineDriver.TouchDown(new Vector2(F(w[1]), F(w[2])));
+			EngineDriver.Run(F(w[3]));
+			EngineDriver.TouchUp();
+			EngineDriver.Frame();
+			return "";
+		case "swipe": return Swipe(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4])), F(w[5]));
+		case "tilt":
+			EngineDriver.SetAcceleration(new Vector3(F(w[1]), 0f, -1f));
+			EngineDriver.Run(F(w[2]));
+			EngineDriver.SetAcceleration(new Vector3(0f, 0f, -1f));
+			return "";
+		case "wait":
+			EngineDriver.Run(F(w[1]));
+			return "";
+		case "quit":
+			PlayerPrefs.Save();
+			Ended = true;
+			return "bye\n";
+		default:
+			return "error: unknown command " + w[0] + "\n";
 		}
 	}
 
@@ -162,7 +187,12 @@ public class HostSession
 		foreach (Transform t in Walk()) {
 			UIButton b = t.GetComponent<UIButton>();
 			if (b != null && ButtonName(b, seen) == name) {
-				EZGUIDriver.Tap(b);
+				try {
+					EZGUIDriver.Tap(b);
+				}
+				catch (Exception e) {
+					Debug.LogException(e);
+				}
 				EngineDriver.Frame();
 				return "";
 			}
@@ -175,9 +205,9 @@ public class HostSession
 	{
 		EngineDriver.TouchDown(a);
 		EngineDriver.Frame();
-		int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / EngineDriver.FrameTime));
+		int frames = Math.Max(1, (int)Math.Round(seconds / EngineDriver.FrameTime));
 		for (int i = 1; i <= frames; i++) {
-			EngineDriver.TouchMove(Vector2.Lerp(a, b, (float)i / frames));
+			EngineDriver.TouchMove(a + (b - a) * ((float)i / frames));
 			EngineDriver.Frame();
 		}
 		EngineDriver.TouchUp();

@@ -53,21 +53,21 @@ public static class ResultsScene
 
 		rs.bottom1 = Kit.Obj("Bottom1", t);
 		Transform b1 = rs.bottom1.transform;
-		rs.mainMenuButton = Kit.Button("MainMenuButton", b1, "Main menu");
-		rs.restartButton = Kit.Button("RestartButton", b1, "Restart");
-		rs.heroRoomButton = Kit.Button("HeroRoomButton", b1, "Hero room");
-		rs.shareBtn = Kit.Button("ShareButton", b1, "Share");
+		rs.mainMenuButton = Kit.Button("MainMenuBtn", b1, "Main menu");
+		rs.restartButton = Kit.Button("RestartBtn", b1, "Restart");
+		rs.heroRoomButton = Kit.Button("HeroRoomBtn", b1, "Hero room");
+		rs.shareBtn = Kit.Button("ShareBtn", b1, "Share");
 		rs.share_stuff = Kit.Obj("ShareStuff", b1);
 		rs.brag_stuff = Kit.Obj("BragStuff", b1);
-		rs.competeBtn = Kit.Button("CompeteButton", b1, "Compete");
+		rs.competeBtn = Kit.Button("CompeteBtn", b1, "Compete");
 		rs.competeText = Kit.Label("CompeteText", b1, "Compete with friends");
 		rs.sunburst_friends = Kit.Obj("SunburstFriends", b1);
 		rs.sunburst = Kit.Obj("Sunburst", b1);
-		rs.doubleCoinBtn = Kit.Button("DoubleCoinButton", b1, "Double coins");
+		rs.doubleCoinBtn = Kit.Button("DoubleCoinBtn", b1, "Double coins");
 
 		rs.bottom2 = Kit.Obj("Bottom2", t);
 		rs.bottom2.SetActive(false);
-		rs.continueBtn = Kit.Button("ContinueButton", rs.bottom2.transform, "Continue");
+		rs.continueBtn = Kit.Button("ContinueBtn", rs.bottom2.transform, "Continue");
 
 		MysteryGUI mg = Kit.Add<MysteryGUI>("MysteryGUI", root);
 		Transform m = mg.transform;
@@ -98,7 +98,7 @@ public static class ResultsScene
 		InfoPopup ip = Kit.Add<InfoPopup>("InfoPopup", root);
 		ip.titleLbl = Kit.Label("InfoTitle", ip.transform);
 		ip.messageLbl = Kit.Label("InfoMessage", ip.transform);
-		ip.okBtn = Kit.Button("InfoOkButton", ip.transform, "OK");
+		ip.okBtn = Kit.Button("InfoOkBtn", ip.transform, "OK");
 
 		Transform audio = Kit.Add<AudioManager>("AudioManager", root).transform;
 		Sfx(audio, AudioManager.SFX.click, 0.2f);
@@ -117,8 +117,6 @@ public static class ResultsScene
 		shake.playAllClip = true;
 		shake.playRandomClip = true;
 		shake.priority = 64;
-
-		Kit.Wake();
 	}
 
 	static Animation Anim(GameObject go, string clip)
@@ -128,19 +126,22 @@ public static class ResultsScene
 		return a;
 	}
 
-	// A SoundEffect child of the AudioManager with one blank clip per length.
+	// A SoundEffect child of the AudioManager with one blank clip per length (named sfx, or sfx0, sfx1...).
 	static SoundEffect Sfx(Transform audio, AudioManager.SFX sfx, params float[] lengths)
 	{
 		SoundEffect se = Kit.Add<SoundEffect>(sfx.ToString(), audio);
 		se.sfx = sfx;
 		se.clips = new AudioClip[lengths.Length];
 		for (int i = 0; i < lengths.Length; i++)
-			se.clips[i] = Kit.Sound(sfx + "" + i, lengths[i]);
+			se.clips[i] = Kit.Sound(lengths.Length == 1 ? sfx.ToString() : sfx + "" + i, lengths[i]);
 		return se;
 	}
 
 	static Character[] Heroes()
 	{
-		return new Character[0];
+		Character[] heroes = new Character[5];
+		for (int id = 0; id < heroes.Length; id++)
+			heroes[id] = MenuScene.HeroPrefab(id);
+		return heroes;
 	}
 }

@@ -1,0 +1,13 @@
+public enum eShopItem
+{
+	coinDoubler,
+	coinPack1,
+	coinPack2,
+	coinPack3,
+	coinPack4,
+	coinPack5,
+	coinPack6,
+	saveMeCredit,
+	boosterPack,
+	superBoosterPack
+}

@@ -33,16 +33,17 @@ public class HostSession
 	{
 		if (fresh == null) {
 			fresh = new List<KeyValuePair<FieldInfo, object>>();
-			foreach (Assembly asm in assemblies) {
-				foreach (Type t in asm.GetTypes()) {
-					if (t.ContainsGenericParameters)
-						continue;
-					RuntimeHelpers.RunClassConstructor(t.TypeHandle);
-					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (!f.IsLiteral && !f.IsInitOnly)
-							fresh.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
-				}
-			}
+			List<Type> types = new List<Type>();
+			foreach (Assembly asm in assemblies)
+				foreach (Type t in asm.GetTypes())
+					if (!t.ContainsGenericParameters)
+						types.Add(t);
+			foreach (Type t in types)
+				RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+			foreach (Type t in types)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsLiteral && !f.IsInitOnly)
+						fresh.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
 		}
 		foreach (KeyValuePair<FieldInfo, object> kv in fresh) {
 			object v = kv.Value;

@@ -266,13 +266,14 @@ public static class MenuScene
 			card.boosterType = preRun[i];
 			card.price = preRunPrices[i];
 			card.hint = (eHint)(i + 1);
-			Kit.Label(preRunNames[i] + "Lbl", card.transform, System.Text.RegularExpressions.Regex.Replace(preRunNames[i], "(?<=.)([A-Z])", " $1"));
+			string title = System.Text.RegularExpressions.Regex.Replace(preRunNames[i], "(?<=.)([A-Z])", " $1");
+			Kit.Label(preRunNames[i] + "Lbl", card.transform, title);
 			card.countLbl = Kit.Label(preRunNames[i] + "CountLbl", card.transform);
 			card.priceLbl = Kit.Label(preRunNames[i] + "PriceLbl", card.transform);
 			card.buyBtn = Kit.Button(preRunNames[i] + "Btn", card.transform, "Buy");
-			card.activeMarker = Kit.Obj(preRunNames[i] + "Active", card.transform);
+			card.activeMarker = Kit.Label(preRunNames[i] + "ActiveLbl", card.transform, "Active").gameObject;
 			b.boosterCards[i] = card;
-			icons[i] = Kit.Obj(preRunNames[i] + "Icon", b.bothScreen.transform);
+			icons[i] = Kit.Label(preRunNames[i] + "Icon", b.bothScreen.transform, title).gameObject;
 		}
 		b.headStartIcon = icons[0];
 		b.goldenAlienIcon = icons[1];

@@ -65,6 +65,7 @@ public static class RunScene
 		Anim(Kit.Add<LightEffect>("LightEffect").gameObject, 0.5f, "darkFlash");
 		gen.kamuFAK = Kit.Add<KamuGrassGenerator>("Grass");
 		gen.kamuFAK.grassPrefab = Kit.Prefab("GrassTuft");
+		gen.kamuFAK.spacing = 100f;
 		Look(gen.kamuFAK.grassPrefab.transform, "grass");
 		RunToys.Build();
 	}
@@ -143,7 +144,9 @@ public static class RunScene
 		GameObject coin = logic.coinPrefab, food = logic.foodPrefab;
 
 		MapFragment start = Fragment("Start", 200f, 0f, 100f);
-		Coins(start, coin, 0f, 120f, 6, 12f);
+		Coins(start, coin, 0f, 60f, 6, 12f);
+		Place(start, gem, new Vector3(0f, 0f, 140f));
+		Place(start, food, new Vector3(0f, 0f, 175f));
 
 		MapFragment f = Fragment("EasyCoins", 300f, 50f, 50f);
 		Coins(f, coin, 0f, 60f, 8, 12f);
@@ -157,8 +160,8 @@ public static class RunScene
 		easy.Add(f);
 		f = Fragment("EasyAliens", 300f, 50f, 50f);
 		Coins(f, coin, 0f, 60f, 6, 12f);
-		Aliens(f, new Vector3(-20f, 0f, 180f), new Vector3(20f, 0f, 220f));
-		Aliens(f, new Vector3(20f, 0f, 200f), new Vector3(-20f, 0f, 240f));
+		Aliens(f, new Vector3(-5f, 0f, 150f), new Vector3(5f, 0f, 350f));
+		Aliens(f, new Vector3(15f, 0f, 200f), new Vector3(-5f, 0f, 400f));
 		easy.Add(f);
 		f = Fragment("EasyGem", 300f, 50f, 50f);
 		Coins(f, coin, 0f, 60f, 6, 12f);
@@ -174,7 +177,7 @@ public static class RunScene
 		f = Fragment("HardAliens", 300f, 30f, 30f);
 		Coins(f, coin, 0f, 40f, 6, 12f);
 		for (int i = 0; i < 3; i++)
-			Aliens(f, new Vector3(-25f + i * 25f, 0f, 150f + i * 30f), new Vector3(25f - i * 25f, 0f, 200f + i * 30f));
+			Aliens(f, new Vector3(-20f + i * 20f, 0f, 120f + i * 40f), new Vector3(0f, 0f, 320f + i * 40f));
 		hard.Add(f);
 		f = Fragment("HardFood", 300f, 30f, 30f);
 		Place(f, food, new Vector3(-20f, 0f, 100f));
@@ -190,7 +193,7 @@ public static class RunScene
 		Place(f, food, new Vector3(0f, 0f, 150f));
 		tutorial.Add(f);
 		f = Fragment("TutorialAlien", 300f, 50f, 50f);
-		Aliens(f, new Vector3(-15f, 0f, 150f), new Vector3(15f, 0f, 200f));
+		Aliens(f, new Vector3(-10f, 0f, 150f), new Vector3(0f, 0f, 350f));
 		tutorial.Add(f);
 
 		RunTraps.Build(logic, hard, tutorial);
@@ -413,7 +416,7 @@ public static class RunScene
 			bool loop = sfx == AudioManager.SFX.flap || sfx == AudioManager.SFX.run || sfx == AudioManager.SFX.music;
 			SoundEffect se = Kit.Add<SoundEffect>(sfx.ToString(), t);
 			se.sfx = sfx;
-			se.clips = new AudioClip[] { Kit.Sound(sfx.ToString(), loop ? 30f : 0.5f) };
+			se.clips = new AudioClip[] { Kit.Sound(sfx.ToString(), loop ? 30f : sfx == AudioManager.SFX.stash ? 2f : 0.5f) };
 			se.singleton = loop;
 		}
 	}

@@ -1,0 +1,350 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The run jobs R1-R6 and R8-R12, played through the host from the booster menu, then the rules a
+// run rests on. The track is drawn from Gamelogic.random, seeded here so every run is the same.
+public class RunTests
+{
+	// A returning player (tutorial done unless the seed says otherwise) on a fixed track.
+	static Play Player(params object[] seed)
+	{
+		List<object> s = new List<object>(seed);
+		if (!s.Contains("settings_tutorial"))
+			s.AddRange(new object[] { "settings_tutorial", 0 });
+		Play p = new Play(s.ToArray());
+		Gamelogic.random = new System.Random(7);
+		return p;
+	}
+
+	// From the main menu: the booster menu, the named boosters bought, start (the control-scheme
+	// choice when the tutorial is on), then the run's first second.
+	static string Begin(Play p, params string[] buy)
+	{
+		List<string> c = new List<string> { "wait 1", "tap PlayBtn", "wait 1" };
+		foreach (string b in buy)
+			c.Add("tap " + b + "Btn");
+		c.Add("tap BoosterStartBtn");
+		if (UserStats.settings_tutorial == 1)
+			c.AddRange(new[] { "wait 1", "tap SlideBtn" });
+		c.Add("wait 1");
+		string s = p.Do(c.ToArray());
+		Assert.Equal("MapGeneratorTest", EngineDriver.CurrentScene);
+		return s;
+	}
+
+	// The text of a label or button as `show` prints it, or null when it is not shown.
+	static string Shown(Play p, string name)
+	{
+		foreach (string line in p.Do("show").Split('\n')) {
+			string[] w = line.Split(new[] { ' ' }, 3);
+			if (w.Length == 3 && (w[0] == "label" || w[0] == "button") && w[1] == name)
+				return w[2].Trim('"');
+		}
+		return null;
+	}
+
+	static float F(string s) { return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
+
+	// Runs whole seconds until the condition holds (false after max seconds).
+	static bool WaitFor(Play p, System.Func<bool> cond, int max)
+	{
+		for (int i = 0; i < max && !cond(); i++)
+			p.Do("wait 1");
+		return cond();
+	}
+
+	static Raj Raj { get { return global::Raj.Instance; } }
+	static float X { get { return Raj.mc.mover.transform.position.x; } }
+	static List<Bogyo> Heroes { get { return Raj.boids.Where(b => b.character.isHero).ToList(); } }
+
+	static void KillHeroes()
+	{
+		foreach (Bogyo b in Heroes)
+			b.killBogyo(Bogyo.KillType.fallDown);
+	}
+
+	[Fact]
+	public void R1_RunStartsTrackGrowsSpeedRampsPassedPiecesRecycledWorldRecentres()
+	{
+		using (Play p = Player()) {
+			Begin(p);
+			Assert.True(Heroes.Count >= 1);
+			Assert.Equal(80, int.Parse(Shown(p, "Speed")));
+			HashSet<string> pieces = new HashSet<string>();
+			HashSet<States> states = new HashSet<States>();
+			float maxZ = 0f;
+			for (int i = 0; i < 58; i++) {
+				p.Do("wait 1");
+				pieces.Add(MapGenerator.Instance.Current.name.Replace("(Clone)", ""));
+				states.Add(MapGenerator.Instance.CurrentFragmentState);
+				maxZ = Mathf.Max(maxZ, Raj.transform.position.z);
+			}
+			Assert.Superset(new HashSet<States> { States.Start, States.Easy, States.Relax, States.Win, States.Medium }, states);
+			Assert.Contains("Start", pieces);
+			Assert.Contains(pieces, n => n.StartsWith("Easy"));
+			Assert.Contains(pieces, n => n.StartsWith("Relax"));
+			Assert.True(int.Parse(Shown(p, "Speed")) > 90);
+			Assert.True(F(p.Stat("SessionDistance")) > 450f);
+			Assert.Equal(p.Stat("SessionCoins"), Shown(p, "Coins"));
+			Assert.Equal(p.Stat("SessionGems"), Shown(p, "Gems"));
+			Assert.Matches("^[0-9]+m$", Shown(p, "NextSaveZone"));
+			Assert.True(CachedFragment.RecycleBin.childCount > 0);
+			Assert.True(int.Parse(p.Stat("TeleportCount")) >= 2);
+			Assert.True(maxZ < 2100f);
+		}
+	}
+
+	[Fact]
+	public void R2_SteeringMovesTheFlockSidewaysWithinTheEdgesAndChangesHeight()
+	{
+		using (Play p = Player()) {
+			Begin(p);
+			float x0 = X;
+			p.Do("swipe 400 240 700 240 0.3", "wait 0.5");
+			Assert.True(X > x0 + 5f);
+			p.Do("swipe 100 240 700 240 0.3", "wait 1", "swipe 100 240 700 240 0.3", "wait 1");
+			Assert.True(X <= SplineMover.rightX - 8.4f);
+			p.Do("swipe 400 300 400 100 0.3", "wait 2");
+			Assert.Equal(Raj.eHeightLevel.ground, Raj.currentHeightLevel);
+			p.Do("swipe 400 100 400 300 0.3", "wait 2");
+			Assert.Equal(Raj.eHeightLevel.normalFly, Raj.currentHeightLevel);
+		}
+		using (Play p = Player("settings_control", 1)) {
+			Begin(p);
+			float x0 = X;
+			p.Do("tilt -0.2 1");
+			Assert.True(X < x0 - 5f);
+		}
+		using (Play p = Player("settings_control", 2)) {
+			Begin(p);
+			float x0 = X;
+			p.Do("touch 700 240 1");
+			Assert.True(X > x0 + 5f);
+			p.Do("touch 50 240 2");
+			Assert.True(X < x0 - 5f);
+		}
+	}
+
+	[Fact]
+	public void R3_CoinsAndGemsAreCollectedAndTheMagnetPullsCoins()
+	{
+		using (Play p = Player()) {
+			Begin(p);
+			p.Do("wait 3");
+			Assert.True(int.Parse(p.Stat("SessionCoins")) >= 5);
+			Assert.Equal("1", p.Stat("SessionGems"));
+			Assert.Equal("1", Shown(p, "Gems"));
+			Assert.Equal(p.Stat("SessionCoins"), Shown(p, "Coins"));
+			p.Do("swipe 100 240 700 240 0.3", "wait 1");
+			int c0 = int.Parse(p.Stat("SessionCoins"));
+			p.Do("wait 10");
+			int away = int.Parse(p.Stat("SessionCoins")) - c0;
+			PickupManager.Instance.pickupDict[Pickup.ePickupType.magnet].UseWithoutPickup();
+			Assert.True(Coin.MagnetOn);
+			c0 = int.Parse(p.Stat("SessionCoins"));
+			p.Do("wait 10");
+			Assert.True(int.Parse(p.Stat("SessionCoins")) - c0 > away + 5);
+		}
+	}
+
+	[Fact]
+	public void R4_AFoodCubeAddsItsBugOrItFliesAwayWhenTheFlockIsFull()
+	{
+		using (Play p = Player()) {
+			Begin(p);
+			int n = Raj.boids.Count;
+			p.Do("wait 2");
+			Assert.Equal(n + 1, Raj.boids.Count);
+			Assert.Contains(Raj.boids, b => !b.character.isHero);
+		}
+		using (Play p = Player()) {
+			Begin(p);
+			int n = Raj.boids.Count;
+			Raj.maxBogyo = n;
+			p.Do("wait 2");
+			Assert.Equal(n, Raj.boids.Count);
+			Bogyo flying = Object.FindObjectsOfType<Bogyo>().Single(b => !b.isAlive && !b.character.isHero);
+			Assert.Null(flying.transform.parent);
+			p.Do("wait 2");
+			Assert.False(flying);
+		}
+	}
+
+	[Fact]
+	public void R5_PickupsRunForTheirDurationAndCoinsFillTheLeadersAbility()
+	{
+		string[] timers = { "ShieldTime", "MagnetTime", "RocketTime", "ShootTime" };
+		using (Play p = Player()) {
+			Begin(p);
+			string ability = Shown(p, "AbilityButton");
+			Assert.Equal(Raj.boids[0].character.pickupAbility.ToString(), ability);
+			string timer = null;
+			Assert.True(WaitFor(p, () => (timer = timers.FirstOrDefault(t => Shown(p, t) != null)) != null, 30));
+			Assert.Equal("1", p.Stat("AllTimePowerUps"));
+			p.Do("wait 5");
+			Assert.InRange(int.Parse(Shown(p, timer).TrimEnd('%')), 20, 70);
+			p.Do("wait 6");
+			Assert.Null(Shown(p, timer));
+
+			Assert.True(WaitFor(p, () => Shown(p, "AbilityFill") == "100%", 30));
+			p.Do("tap AbilityButton");
+			Assert.Null(Shown(p, "AbilityButton"));
+			Pickup used = PickupManager.Instance.pickupDict[(Pickup.ePickupType)System.Enum.Parse(typeof(Pickup.ePickupType), ability)];
+			Assert.True(used.InUse);
+			Assert.Equal("100%", Shown(p, timers[new[] { Pickup.ePickupType.shield, Pickup.ePickupType.magnet, Pickup.ePickupType.speedBoost, Pickup.ePickupType.shoot }.ToList().IndexOf(used.PickupType)]));
+			p.Do("wait 11");
+			Assert.False(used.InUse);
+			Assert.Equal(ability, Shown(p, "AbilityButton"));
+		}
+	}
+
+	[Fact]
+	public void R6_BugsKillAliensForScoreAndGoldenAliensGiveCoins()
+	{
+		using (Play p = Player()) {
+			Begin(p, "GoldenAlien");
+			int picked = 0;
+			Gamelogic.Instance.OnCoinPicked += t => { if (t == Coin.eCoinType.coin) picked++; };
+			Assert.True(WaitFor(p, () => int.Parse(p.Stat("SessionAliensKilled")) >= 3, 40));
+			int killed = int.Parse(p.Stat("SessionAliensKilled"));
+			Assert.True(int.Parse(p.Stat("SessionScore")) >= 4 * killed + 16);
+			Assert.True(int.Parse(p.Stat("SessionCoins")) > picked);
+		}
+	}
+
+	[Fact]
+	public void R8_ASaveZoneSavesTheCommonBugsAndTheNextDistanceStartsAgain()
+	{
+		using (Play p = Player()) {
+			Begin(p);
+			p.Do("wait 3");
+			Assert.InRange(F(Shown(p, "NextSaveZone").TrimEnd('m')), 250f, 450f);
+			int commons = 0;
+			Assert.True(WaitFor(p, () => {
+				if (MapGenerator.Instance.CurrentFragmentState == States.Win)
+					return true;
+				commons = Raj.boids.Count(b => !b.character.isHero);
+				return false;
+			}, 60));
+			Assert.True(commons >= 1);
+			Assert.Contains("sound stash", p.Do("show"));
+			p.Do("wait 1");
+			Assert.Equal(commons, int.Parse(p.Stat("SessionBugsSaved")));
+			Assert.True(int.Parse(p.Stat("SessionScore")) >= 10 * commons);
+			Assert.DoesNotContain(Raj.boids, b => !b.character.isHero);
+			Assert.True(WaitFor(p, () => Shown(p, "NextSaveZone") != null, 15));
+			Assert.True(F(Shown(p, "NextSaveZone").TrimEnd('m')) > 250f);
+		}
+	}
+
+	[Fact]
+	public void R9_LosingTheLastHeroStartsSaveMeACreditRevivesWithoutOneTheRunEnds()
+	{
+		using (Play p = Player("SaveMeCredit", 1)) {
+			Begin(p);
+			p.Do("wait 2");
+			KillHeroes();
+			p.Do("wait 1");
+			Assert.Equal("4", Shown(p, "SaveMeTime"));
+			Assert.Equal("1", Shown(p, "SaveMePrice"));
+			p.Do("tap SaveMeButton", "wait 0.5");
+			Assert.Equal("0", p.Stat("SaveMeCredit"));
+			Assert.Single(Heroes);
+			Assert.Equal(global::Raj.InvulnerabilityLayer, Heroes[0].gameObject.layer);
+			Assert.NotNull(Shown(p, "RespawnIcon"));
+			p.Do("wait 6");
+			Assert.Equal(global::Raj.RajLayer, Heroes[0].gameObject.layer);
+
+			KillHeroes();
+			p.Do("wait 1", "tap SaveMeButton", "wait 0.1");
+			Assert.Contains("sound error", p.Do("show"));
+			Assert.Empty(Heroes);
+			p.Do("wait 4");
+			Assert.Equal("Results", EngineDriver.CurrentScene);
+		}
+		using (Play p = Player()) {
+			Begin(p, "RelayHero");
+			KillHeroes();
+			p.Do("wait 1.5");
+			Assert.Single(Heroes);
+			Assert.Null(Shown(p, "RelayHeroIcon"));
+			Assert.Null(Shown(p, "SaveMeTime"));
+		}
+		using (Play p = Player("Bug3_boosters", "respawn:5")) {
+			Begin(p);
+			Bogyo b3 = Heroes.FirstOrDefault(h => h.character.ID == 3);
+			Assert.NotNull(b3);
+			Assert.True(Heroes.Count > 1);
+			b3.killBogyo(Bogyo.KillType.fallDown);
+			p.Do("wait 9");
+			Assert.DoesNotContain(Heroes, h => h.character.ID == 3);
+			p.Do("wait 2");
+			Assert.Contains(Heroes, h => h.character.ID == 3);
+		}
+	}
+
+	[Fact]
+	public void R10_PreRunBoostersActInTheRun()
+	{
+		using (Play p = Player()) {
+			Begin(p, "HeadStart", "GoldenAlien", "TripleCoin", "ScoreBoost", "PowerupBoost", "RelayHero");
+			foreach (string icon in new[] { "HeadStartIcon", "GoldenAlienIcon", "TripleCoinIcon", "ScoreBoostIcon", "PowerupBoostIcon", "RelayHeroIcon" })
+				Assert.NotNull(Shown(p, icon));
+			Assert.Equal(Heroes.Count + 5, Raj.boids.Count);
+			Assert.Equal("x2", Shown(p, "ScoreMultiplier"));
+			Assert.True(UserStats.CoinMultiplier >= 3f);
+			p.Do("wait 2");
+			Assert.Equal(Raj.eHeightLevel.boostFly, Raj.currentHeightLevel);
+			Assert.True(Raj.mc.speed > Raj.mc.maxSpeed);
+			Assert.InRange(F(Shown(p, "NextSaveZone").TrimEnd('m')), 200f, 300f);
+			Pickup shield = PickupManager.Instance.pickupDict[Pickup.ePickupType.shield];
+			shield.UseWithoutPickup();
+			Assert.Equal(15f, shield.ActDuration, 1);
+		}
+	}
+
+	[Fact]
+	public void R11_PauseResumeAfterTheCountdownAndQuitToTheMenu()
+	{
+		using (Play p = Player()) {
+			Begin(p);
+			p.Do("key Escape", "wait 0.1");
+			Assert.NotNull(Shown(p, "ResumeButton"));
+			Assert.Equal(0f, Time.timeScale);
+			string d = p.Stat("SessionDistance");
+			p.Do("wait 1");
+			Assert.Equal(d, p.Stat("SessionDistance"));
+			p.Do("key Escape", "wait 0.1");
+			Assert.Equal("3", Shown(p, "Countdown"));
+			p.Do("wait 1");
+			Assert.Equal(d, p.Stat("SessionDistance"));
+			p.Do("wait 2.5");
+			Assert.Null(Shown(p, "Countdown"));
+			Assert.NotEqual(d, p.Stat("SessionDistance"));
+			p.Do("tap PauseButton", "tap QuitButton", "wait 1");
+			Assert.Equal("CharacterSelector", EngineDriver.CurrentScene);
+			Assert.Equal("1", p.Saved("PlayedSessions"));
+		}
+	}
+
+	[Fact]
+	public void R12_TutorialRunRescuesALostFlockAndTurnsItselfOff()
+	{
+		using (Play p = Player("settings_tutorial", 1)) {
+			Begin(p);
+			Assert.True(WaitFor(p, () => Shown(p, "Info") == "TutorialSteer(Clone)", 5));
+			Vector3 save = Tutorial.Instance.SavePoint;
+			p.Do("wait 1");
+			KillHeroes();
+			p.Do("wait 1.5");
+			Assert.NotEmpty(Raj.boids);
+			Assert.False(Raj.waitForSaveMe);
+			Assert.True(Raj.mc.mover.transform.position.z < save.z + 60f);
+			Assert.Equal("1", p.Saved("settings_tutorial"));
+			Assert.True(WaitFor(p, () => p.Saved("settings_tutorial") == "0", 40));
+			Assert.Equal(States.Win, MapGenerator.Instance.CurrentFragmentState);
+		}
+	}
+}

@@ -127,6 +127,12 @@ public class Bogyo : MonoBehaviour
 		}
 	}
 
+	// A predator destroys the bug it eats outright: it leaves the flock dead.
+	void OnDestroy()
+	{
+		if (isAlive && raj) killBogyo(KillType.none);
+	}
+
 	// A bug of the flock that touches a food cube picks it up (Food.PickedUp has no other caller
 	// off the boost flight).
 	void OnTriggerEnter(Collider c)

@@ -138,10 +138,9 @@ namespace UnityEngine
         static void DestroyTree(GameObject g)
         {
             foreach (Transform child in g.transform.children.ToArray()) DestroyTree(child.gameObject);
-            foreach (Component c in g.comps.ToArray()) {
-                if (c is MonoBehaviour mb && c.awoken) Call(mb, Of(mb.GetType()).OnDestroy);
-                c.destroyed = true;
-            }
+            // As in Unity, every OnDestroy of the object still finds its sibling components.
+            foreach (Component c in g.comps.ToArray()) if (c is MonoBehaviour mb && c.awoken) Call(mb, Of(mb.GetType()).OnDestroy);
+            foreach (Component c in g.comps) c.destroyed = true;
             g.destroyed = true;
         }
 

@@ -27,8 +27,8 @@ public class HostSession
 	// The game's and plug-ins' statics as a fresh process has them, taken at the first boot.
 	static List<KeyValuePair<FieldInfo, object>> fresh;
 
-	// A new process starts the statics over: each takes its fresh value again (collections as new
-	// copies), then UserStats loads the saved stats from the prefs file.
+	// A new process starts the statics over: each takes its fresh value again (arrays and
+	// collections as new copies of it), then UserStats loads the saved stats from the prefs file.
 	static void RestartStatics(params Assembly[] assemblies)
 	{
 		if (fresh == null) {

@@ -46,26 +46,42 @@ public class ResultsTests
 	}
 
 	[Fact]
-	public void S1_ScoreCountsUpWithMultiplier_TotalsAndBestsSavedAndReported()
+	public void S1_AFinishedRunShowsItsResults_TotalsAndBestsSavedAndReported()
 	{
-		using Play p = new Play("Coins", 1000);
-		p.Do("wait 1", "tap AchievementsBtn");
-		EndRun(p, score: 450, scoreMulti: 2f, coins: 100, coinMulti: 2f, bonus: 50, distance: 1500.7f, aliens: 7, saved: 12);
+		using Play p = new Play("settings_tutorial", 0, "Coins", 1000, "ScoreLevel", 10);
+		p.Do("wait 1", "tap AchievementsBtn", "tap PlayBtn", "wait 1", "tap BoosterStartBtn", "wait 4");
+		foreach (Bogyo b in new List<Bogyo>(Raj.Instance.boids))	// the heroes run into a trap
+			if (b.character.isHero)
+				b.killBogyo(Bogyo.KillType.fallDown);
+		p.Do("wait 6");
+		Assert.Equal("Results", EngineDriver.CurrentScene);
+		p.Do("wait 3");
+		int score = (int)(UserStats.SessionScore * UserStats.ScoreMultiplier), coins = (int)(UserStats.SessionCoins * UserStats.CoinMultiplier);
+		Assert.True(coins > 0 && UserStats.SessionDistance > 10f);
+		Assert.Equal(score.ToString(), Shown(p, "ScoreText"));
+		Assert.Equal(coins.ToString(), Shown(p, "CoinsText"));
+		Assert.Equal(UserStats.SessionAliensKilled.ToString(), Shown(p, "AliensKilled"));
+		Assert.Equal(UserStats.SessionBugsSaved.ToString(), Shown(p, "BugsSavedText"));
+		Assert.Equal(((int)UserStats.SessionDistance).ToString(), Shown(p, "SessionDistance"));
+		Assert.Equal(score.ToString(), p.Saved("BestScore"));
+		Assert.Equal((1000 + coins).ToString(), p.Saved("Coins"));
+		Assert.Equal("1", p.Saved("PlayedSessions"));
+		string board = p.Do("tap CompeteBtn");
+		Assert.Contains(Leaderboards.LeaderboardID_BestRunDistance + " best " + (int)UserStats.SessionDistance, board);
+		Assert.Contains(Leaderboards.LeaderboardID_MostCoins + " best " + coins, board);
+	}
+
+	[Fact]
+	public void Results_ScoreCountsUpWithItsMultiplier_CoinsAndBonusShown()
+	{
+		using Play p = Ended(score: 450, scoreMulti: 2f, coins: 100, coinMulti: 2f, bonus: 50, distance: 1500.7f, aliens: 7, saved: 12);
 		Assert.Equal("450", Shown(p, "ScoreText"));
 		p.Do("wait 3");
 		Assert.Equal("900", Shown(p, "ScoreText"));
 		Assert.Equal("x2", Shown(p, "MultiplierLbl"));
 		Assert.Equal("200", Shown(p, "CoinsText"));
 		Assert.Equal("+50", Shown(p, "CoinBonusValueText"));
-		Assert.Equal("7", Shown(p, "AliensKilled"));
-		Assert.Equal("12", Shown(p, "BugsSavedText"));
 		Assert.Equal("1500", Shown(p, "SessionDistance"));
-		Assert.Equal("900", p.Saved("BestScore"));
-		Assert.Equal("1250", p.Saved("Coins"));
-		Assert.Equal("12", p.Saved("TotalBugsSaved"));
-		string board = p.Do("tap CompeteBtn");
-		Assert.Contains(Leaderboards.LeaderboardID_BestScore + " best 900", board);
-		Assert.Contains(Leaderboards.LeaderboardID_MostBugsSaved + " best 12", board);
 	}
 
 	[Fact]

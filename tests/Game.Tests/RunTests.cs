@@ -72,19 +72,19 @@ public class RunTests
 			Begin(p);
 			Assert.True(Heroes.Count >= 1);
 			Assert.Equal(80, int.Parse(Shown(p, "Speed")));
-			p.Do("wait 1");
+			Assert.Equal("Start(Clone)", MapGenerator.Instance.Current.name);
+			p.Do("wait 3");
 			Assert.Matches("^[0-9]+m$", Shown(p, "NextSaveZone"));
 			HashSet<string> pieces = new HashSet<string>();
 			HashSet<States> ahead = new HashSet<States>();
 			float maxZ = 0f;
-			for (int i = 0; i < 45; i++) {
+			for (int i = 0; i < 43; i++) {
 				p.Do("wait 1");
 				pieces.Add(MapGenerator.Instance.Current.name.Replace("(Clone)", ""));
 				ahead.Add(((CachedFragment)MapGenerator.Instance.LastGeneratedFragment).CreatedBy.Type);
 				maxZ = Mathf.Max(maxZ, Raj.transform.position.z);
 			}
 			Assert.Superset(new HashSet<States> { States.Easy, States.Relax, States.Win, States.Medium }, ahead);
-			Assert.Contains("Start", pieces);
 			Assert.Contains(pieces, n => n.StartsWith("Easy"));
 			Assert.Contains(pieces, n => n.StartsWith("Relax"));
 			Assert.True(int.Parse(Shown(p, "Speed")) > 90);

@@ -349,4 +349,164 @@ public class RunTests
 			Assert.Equal(States.Win, MapGenerator.Instance.CurrentFragmentState);
 		}
 	}
+
+	// ---- the rules a run rests on ----
+
+	class Piece : IMapFragment
+	{
+		public string Name;
+		public IState CreatedBy { get; set; }
+		public float LengthOfExit { get; set; }
+		public float LengthOfEntrance { get; set; }
+		public float SplineLength { get; set; }
+		public int UniqueID { get; set; }
+		public bool DestroyOnRecycle { get; set; }
+		public void OnCreated() { }
+		public void OnRecreated() { }
+		public void OnRecycled() { }
+	}
+
+	// Pieces of 300 with calm ends of 50, relax pieces of their length; lists what is laid.
+	class Track : IMapFragmentProvider
+	{
+		public List<string> Laid = new List<string>();
+		public IMapFragment GetFragment(FragmentDifficulty t) { return new Piece { Name = t.ToString(), LengthOfEntrance = 50, LengthOfExit = 50, SplineLength = 300 }; }
+		public IMapFragment GetRelaxFragment(int length) { return new Piece { Name = "Relax" + length, SplineLength = length }; }
+		public IMapFragment GetFragmentInstance(IMapFragment prefab) { Laid.Add(((Piece)prefab).Name); return prefab; }
+		public IMapFragment LastFragment { get; set; }
+		public IMapFragment LastGeneratedFragment { get; set; }
+	}
+
+	[Fact]
+	public void StatesChooseFragmentsRelaxFillsGapsAndSaveZonesComeAtTheirDistance()
+	{
+		StateMachine sm = new StateMachine();
+		Track track = new Track();
+		sm.MapFragmentProvider = track;
+		sm.SetState(States.Start, new StartState(States.Easy));
+		sm.SetState(States.Easy, new EasyState(1000, 1001, 200));
+		sm.SetState(States.Medium, new MediumState(1000, 1001, 120, 200, 2));
+		sm.SetState(States.Hard, new HardState(1000, 1001, 120));
+		sm.SetState(States.Relax, new RelaxState());
+		sm.SetState(States.Win, new WinState(300));
+		sm.SwitchTo(States.Start);
+		for (int i = 0; i < 40; i++)
+			sm.Current.GetNextFragment();
+		string laid = string.Join(",", track.Laid);
+		// easy: a 100 relax pads each 50+50 gap to 200; after 1000 the save zone, then win pieces
+		Assert.StartsWith("Start,Relax100,Easy,Relax100,Easy,Relax100,Easy,Save,Win,Relax100,Moderate,", laid);
+		// the second (last) medium stretch pads to 120 only (20, rounded up to 25), then hard ones
+		Assert.Contains("Save,Win,Relax25,Moderate", laid);
+		Assert.Contains("Save,Win,Relax25,Hard,Relax25,Hard", laid);
+		Assert.Equal(States.Hard, sm.Current.Type == States.Relax ? ((RelaxState)sm.Current).SwitchTo : sm.Current.Type);
+
+		// a relax stretch rounds up to 25 and takes the longest pieces first: 260 gives 200, 50, 25
+		sm = new StateMachine();
+		sm.MapFragmentProvider = track = new Track();
+		RelaxState relax = new RelaxState { DesiredLength = 260, SwitchTo = States.Win };
+		sm.SetState(States.Relax, relax);
+		sm.SetState(States.Win, new WinState(300));
+		sm.SwitchTo(States.Relax);
+		for (int i = 0; i < 4; i++)
+			sm.Current.GetNextFragment();
+		Assert.Equal(new[] { "Relax200", "Relax50", "Relax25", "Save" }, track.Laid);
+		Assert.Equal(275f, relax.GeneratedLength);
+
+		for (int i = 0; i < 50; i++)
+			Assert.NotEqual(2, MapGenerator.ExclusiveRandom(4, 2));
+		Assert.Equal(0, MapGenerator.ExclusiveRandom(1, 0));
+	}
+
+	[Fact]
+	public void TheSaveZoneDistanceCountsDownWithTheFlight()
+	{
+		using (Play p = Player()) {
+			Begin(p);
+			p.Do("wait 3");
+			EasyState easy = (EasyState)StateMachine.Instance.GetState(States.Easy);
+			float a = F(Shown(p, "NextSaveZone").TrimEnd('m')), d = F(p.Stat("SessionDistance"));
+			Assert.True(a < easy.NextWinDist * 0.1f && a > easy.NextWinDist * 0.1f - 40f);
+			p.Do("wait 2");
+			float b = F(Shown(p, "NextSaveZone").TrimEnd('m'));
+			Assert.InRange(a - b, F(p.Stat("SessionDistance")) - d - 1.5f, F(p.Stat("SessionDistance")) - d + 1.5f);
+		}
+	}
+
+	[Fact]
+	public void PickupsLastTheirDurationAndHeroBoostersStretchAbilitiesAndFillThemFaster()
+	{
+		using (Play p = Player("Bug1_boosters", "powerupRocket:5;powerupFillrateRocket:5")) {
+			Begin(p, "PowerupBoost");
+			Assert.Equal(1, Raj.boids[0].character.ID);
+			Assert.Equal(Pickup.ePickupType.speedBoost, Raj.boids[0].character.pickupAbility);
+			Pickup rocket = PickupManager.Instance.pickupDict[Pickup.ePickupType.speedBoost];
+			Pickup shield = PickupManager.Instance.pickupDict[Pickup.ePickupType.shield];
+			Assert.Equal(10f, shield.Duration);
+			Assert.Equal(10f, rocket.Duration);
+			Assert.Equal(20, rocket.CoinNumberForAbility);
+			Assert.Equal(40, shield.CoinNumberForAbility);
+			int fill = int.Parse(Shown(p, "AbilityFill").TrimEnd('%'));
+			for (int i = 0; i < 6; i++)
+				Gamelogic.Instance.CoinPicked(Coin.eCoinType.coin);
+			Gamelogic.Instance.CoinPicked(Coin.eCoinType.gem);
+			Assert.Equal(fill + 30 + "%", Shown(p, "AbilityFill"));
+			for (int i = 0; i < 14; i++)
+				Gamelogic.Instance.CoinPicked(Coin.eCoinType.coin);
+			Assert.Equal("100%", Shown(p, "AbilityFill"));
+			p.Do("tap AbilityButton");
+			// 10 s, 1.5 for the hero's level-5 booster, 1.5 for the pre-run boost
+			Assert.Equal(22.5f, rocket.ActDuration, 0);
+			Assert.Equal(Raj.eHeightLevel.boostFly, Raj.currentHeightLevel);
+			p.Do("wait 23");
+			Assert.False(rocket.InUse);
+			Assert.True(Raj.NormalSpeeding);
+		}
+	}
+
+	[Fact]
+	public void AliensDieOnlyByBugsThatMayAttackAndNotWhileBowling()
+	{
+		using (Play p = Player()) {
+			Begin(p);
+			p.Do("wait 3");
+			System.Reflection.MethodInfo touch = typeof(Alien).GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			System.Func<Bogyo, bool> kills = b => {
+				Alien a = PrefabPool.Pop(Gamelogic.Instance.alienPrefab, null).GetComponent<Alien>();
+				a.transform.position = Raj.transform.position + Vector3.forward * 1000f;
+				touch.Invoke(a, new object[] { b.collider });
+				return !a.collider.enabled;
+			};
+			Bogyo leader = Raj.boids[0], other = Raj.boids[1];
+			Assert.False(kills(leader));
+			Bowling.BowlingInUse = true;
+			Assert.False(kills(other));
+			Bowling.BowlingInUse = false;
+			other.velocity = new Vector3(60f, 0f, 0f);
+			Assert.False(kills(other));
+			other.velocity = Vector3.zero;
+			Assert.True(kills(other));
+			Assert.False(kills(other));
+			p.Do("wait 1");
+			Assert.Equal("1", p.Stat("SessionAliensKilled"));
+			Assert.Equal("4", p.Stat("SessionScore"));
+		}
+	}
+
+	[Fact]
+	public void InvulnerableBugsPassTrapsForTheirTime()
+	{
+		using (Play p = Player()) {
+			Begin(p);
+			Assert.True(Physics.GetIgnoreLayerCollision(global::Raj.InvulnerabilityLayer, RunScene.TrapLayer));
+			Assert.False(Physics.GetIgnoreLayerCollision(global::Raj.RajLayer, RunScene.TrapLayer));
+			Assert.False(Physics.GetIgnoreLayerCollision(global::Raj.InvulnerabilityLayer, RunScene.CoinLayer));
+			Raj.SetInvulnerability(2f, 0.5f);
+			p.Do("wait 0.3");
+			Assert.All(Raj.boids, b => Assert.Equal(global::Raj.RajLayer, b.gameObject.layer));
+			p.Do("wait 0.5");
+			Assert.All(Raj.boids, b => Assert.Equal(global::Raj.InvulnerabilityLayer, b.gameObject.layer));
+			p.Do("wait 2");
+			Assert.All(Raj.boids, b => Assert.Equal(global::Raj.RajLayer, b.gameObject.layer));
+		}
+	}
 }

@@ -49,6 +49,7 @@ public class ResultsTests
 	public void S1_AFinishedRunShowsItsResults_TotalsAndBestsSavedAndReported()
 	{
 		using Play p = new Play("settings_tutorial", 0, "Coins", 1000, "ScoreLevel", 10);
+		Gamelogic.random = new System.Random(2);
 		p.Do("wait 1", "tap AchievementsBtn", "tap PlayBtn", "wait 1", "tap BoosterStartBtn", "wait 4");
 		foreach (Bogyo b in new List<Bogyo>(Raj.Instance.boids))	// the heroes run into a trap
 			if (b.character.isHero)

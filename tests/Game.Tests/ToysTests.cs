@@ -50,7 +50,7 @@ public class ToysTests
 
 		FixedCam fc = Find("FixedCam").GetComponent<FixedCam>();
 		Assert.True(fc.shake && !fc.animation.isPlaying);
-		while (raj.position.z < fc.transform.position.z + 10f)
+		for (int i = 0; i < 100 && raj.position.z < fc.transform.position.z + 10f; i++)
 			p.Do("wait 0.1");
 		Assert.True(!fc.shake && fc.animation.isPlaying);
 

@@ -198,27 +198,27 @@ public static class RunTraps
 
 	// ---- walls ----
 
-	// Half the track wide at flying height: a flying bug is held behind it and lost once out of
-	// sight; on the ground the flock passes under.
+	// Half the track wide, ground to flying height: a flying bug is held behind it and lost once
+	// out of sight; a flock on the ground (or boost-flying) gets through.
 	static GameObject Wall()
 	{
 		GameObject go = Kit.Prefab("WallTrap");
 		go.AddComponent<WallTrap>();
-		Box(go, new Vector3(40f, 20f, 4f), Vector3.zero);
+		Box(go, new Vector3(40f, 40f, 4f), new Vector3(0f, -10f, 0f));
 		Model(go.transform, "wall");
 		return go;
 	}
 
 	// ---- predators ----
 
-	// Springs when a bug crosses its trigger 15 before it: a jaw sweeps across the track and back
-	// and eats what it touches.
+	// Springs when a bug crosses its trigger 15 before it: a jaw sweeps across the track at flying
+	// height and back and eats what it touches; a flock on the ground passes under.
 	static GameObject PredatorSide()
 	{
 		GameObject go = Predator<PredatorFromSide>("PredatorFromSide");
 		PredatorFromSide p = go.GetComponent<PredatorFromSide>();
 		p.TriggerPrefab = AmbushTrigger();
-		p.EffectPrefab = Jaw(new Vector3(20f, 40f, 16f), new Vector3(0f, -10f, 0f));
+		p.EffectPrefab = Jaw(new Vector3(20f, 20f, 16f), Vector3.zero);
 		p.AttackFrom = new Vector3(-60f, 0f, 0f);
 		p.AttackTo = new Vector2(60f, 0f);
 		return go;
@@ -262,12 +262,12 @@ public static class RunTraps
 
 	// ---- homing enemy ----
 
-	// A turret beside the track: when a bug crosses its line it aims at one, sends the missile after
-	// it and blasts every bug within 15.
+	// A turret beside the track: when a bug crosses a line 150 before it, it aims at one, sends the
+	// missile after it and blasts every bug within 15 three seconds later.
 	static GameObject Homing()
 	{
 		GameObject go = Kit.Prefab("HomingEnemy");
-		Box(go, new Vector3(80f, 40f, 10f), new Vector3(50f, -10f, 0f));
+		Box(go, new Vector3(80f, 40f, 10f), new Vector3(50f, -10f, -150f));
 		HomingEnemy h = go.AddComponent<HomingEnemy>();
 		h.visual = Kit.Obj("Visual", go.transform).transform;
 		Model(h.visual, "turret");

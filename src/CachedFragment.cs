@@ -248,7 +248,7 @@ public sealed class CachedFragment : Teleporter, IMapFragment {
   /// Spline points are recomputed from the moved transform.
   /// </summary>
   public override void OnTeleport(Vector3 diff) {
-    GetComponent<Spline>().TransformPoints();
+    foreach (Spline s in GetComponentsInChildren<Spline>()) s.TransformPoints();
   }
   #endregion
 }

@@ -287,7 +287,7 @@ public class MapGenerator : MonoBehaviour, IMapFragmentProvider
 
         for (int i = 0; i < exitCount; i++)
         {
-            bool addCollider = true;
+            bool addCollider = false;
             var newCurrent = GetNextPregeneratedFragment();
             ExitFragments.Add(newCurrent);
 

@@ -58,11 +58,13 @@ public class Spline : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Called once this spline has been turned and moved to start where last ends.
+	/// Called once this spline has been turned and moved to start where last ends. A pooled piece
+	/// keeps the links of its last use, so its successors are cleared: none follow it yet.
 	/// </summary>
 	public void OnContinueSpline(Spline last)
 	{
 		prevSpline = last;
+		nextSpline1 = nextSpline2 = null;
 	}
 
 	/// <summary>

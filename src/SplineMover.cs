@@ -134,6 +134,7 @@ public class SplineMover : MonoBehaviour {
 		
 		transform.position = wantedPos;
 		center = transform.position;
+		side = (wantedPos.x - leftX) / (rightX - leftX);
 		
 		// Forward travel in z, scaled by 0.1, is added to the session total.
 		DistanceInThisFrame = (transform.position.z - curPos.z) * 0.1f;

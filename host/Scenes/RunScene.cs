@@ -168,6 +168,7 @@ public static class RunScene
 		Place(f, gem, new Vector3(0f, 0f, 150f));
 		Coins(f, coin, 0f, 180f, 6, 12f);
 		easy.Add(f);
+		easy.Add(Crossroads(coin, gem));
 
 		f = Fragment("HardZigzag", 300f, 30f, 30f);
 		for (int i = 0; i < 4; i++)
@@ -234,13 +235,7 @@ public static class RunScene
 		mf.lengthOfExit = exit;
 		Spline s = go.AddComponent<Spline>();
 		s.width = TrackWidth;
-		int n = System.Math.Max(1, (int)System.Math.Round(length / 25f));
-		for (int i = 0; i <= n; i++) {
-			SplineNode node = Kit.Add<SplineNode>("Node" + i, go.transform);
-			node.transform.localPosition = new Vector3(0f, 0f, length * i / n);
-			node.transform.localRotation = Quaternion.Euler(0f, -90f, 0f);
-			s.nodes.Add(node);
-		}
+		Nodes(s, Vector3.zero, Vector3.forward * length);
 		s.path_renderer = Look(go.transform, "path");
 		s.pathEdge_renderer = Look(go.transform, "pathEdge");
 		CachedFragment cf = go.AddComponent<CachedFragment>();
@@ -248,6 +243,36 @@ public static class RunScene
 		cf.rotList = new List<Quaternion>();
 		cf.scaleList = new List<Vector3>();
 		return mf;
+	}
+
+	// Nodes from a to b (fragment space), about every 25 units, each facing +z.
+	static void Nodes(Spline s, Vector3 a, Vector3 b)
+	{
+		int n = System.Math.Max(1, (int)System.Math.Round((b.z - a.z) / 25f));
+		for (int i = 0; i <= n; i++) {
+			SplineNode node = Kit.Add<SplineNode>("Node" + i, s.transform);
+			node.transform.localPosition = Vector3.Lerp(a, b, (float)i / n);
+			node.transform.localRotation = Quaternion.Euler(0f, -90f, 0f);
+			s.nodes.Add(node);
+		}
+	}
+
+	// A crossroads: the track forks after 150 units into a left and a right branch of 100 that
+	// drift 45 apart; the side the flock is on there picks the branch. Coins lie on the left one,
+	// a gem on the right one.
+	static MapFragment Crossroads(GameObject coin, GameObject gem)
+	{
+		MapFragment f = Fragment("Crossroads", 150f, 50f, 50f);
+		f.GetComponent<Spline>().SplineType = Spline.eType.crossEnter;
+		for (int side = -1; side <= 1; side += 2) {
+			Spline exit = Kit.Add<Spline>(side < 0 ? "ExitLeft" : "ExitRight", f.transform);
+			exit.SplineType = side < 0 ? Spline.eType.crossExitLeft : Spline.eType.crossExitRight;
+			Nodes(exit, new Vector3(side * 5f, 0f, 150f), new Vector3(side * 45f, 0f, 250f));
+		}
+		Coins(f, coin, 0f, 50f, 4, 12f);
+		Coins(f, coin, -35f, 200f, 4, 12f);
+		Place(f, gem, new Vector3(35f, 0f, 220f));
+		return f;
 	}
 
 	// Adds a pooled instance of prefab at pos (fragment space) to the fragment's content, kept in

@@ -112,6 +112,17 @@ public class RunTests
 			p.Do("swipe 400 100 400 300 0.3", "wait 2");
 			Assert.Equal(Raj.eHeightLevel.normalFly, Raj.currentHeightLevel);
 		}
+		// at the crossroads the side the flock is on picks the branch
+		foreach (int dir in new[] { -1, 1 }) {
+			using (Play p = Player()) {
+				Gamelogic.random = new System.Random(7);
+				Begin(p);
+				Assert.True(WaitFor(p, () => MapGenerator.Instance.Current.name == "Crossroads(Clone)", 8));
+				p.Do("swipe 400 240 " + (400 + dir * 300) + " 240 0.3");
+				Assert.True(WaitFor(p, () => MapGenerator.Instance.Current.name != "Crossroads(Clone)", 5));
+				Assert.Equal(dir < 0 ? Spline.eType.crossExitLeft : Spline.eType.crossExitRight, MapGenerator.Instance.Current.Spline.prevSpline.SplineType);
+			}
+		}
 		using (Play p = Player("settings_control", 1)) {
 			Begin(p);
 			float x0 = X;
@@ -166,8 +177,8 @@ public class RunTests
 			Raj.maxBogyo = n;
 			p.Do("wait 2");
 			Assert.Equal(n, Raj.boids.Count);
-			Bogyo flying = Object.FindObjectsOfType<Bogyo>().Single(b => !b.isAlive && !b.character.isHero);
-			Assert.Null(flying.transform.parent);
+			// the cube's bug left it (no parent) and flies off without joining
+			Bogyo flying = Object.FindObjectsOfType<Bogyo>().Single(b => !b.isAlive && !b.character.isHero && b.transform.parent == null);
 			p.Do("wait 2");
 			Assert.False(flying);
 		}

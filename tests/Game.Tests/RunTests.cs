@@ -94,6 +94,7 @@ public class RunTests
 			Assert.True(CachedFragment.RecycleBin.childCount > 0);
 			Assert.True(int.Parse(p.Stat("TeleportCount")) >= 1);
 			Assert.True(maxZ < 2100f);
+			Assert.All(Raj.boids, b => Assert.InRange(b.transform.position.z - Raj.transform.position.z, -40f, 40f));
 		}
 	}
 
@@ -518,6 +519,29 @@ public class RunTests
 			Assert.All(Raj.boids, b => Assert.Equal(global::Raj.InvulnerabilityLayer, b.gameObject.layer));
 			p.Do("wait 2");
 			Assert.All(Raj.boids, b => Assert.Equal(global::Raj.RajLayer, b.gameObject.layer));
+		}
+	}
+
+	// The schemes the settings screen does not offer (keyboard, combi, second swipe), switched on
+	// in the mover controller as its Start would: each moves the flock sideways.
+	[Theory]
+	[InlineData(MoverController.ControlType.kbd2, "hold RightArrow 1", "hold LeftArrow 2")]
+	[InlineData(MoverController.ControlType.combi, "touch 750 240 1", "touch 50 240 2")]
+	[InlineData(MoverController.ControlType.swype2, "swipe 300 240 600 240 0.5", "swipe 600 240 100 240 0.5")]
+	public void OtherControlSchemesSteerToo(MoverController.ControlType scheme, string right, string left)
+	{
+		using (Play p = Player()) {
+			Begin(p);
+			System.Reflection.BindingFlags own = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+			typeof(MoverController).GetField("controlIndex", own).SetValue(Raj.mc, scheme);
+			if (scheme == MoverController.ControlType.combi)
+				typeof(MoverController).GetMethod("combiControl_init", own).Invoke(Raj.mc, null);
+			typeof(MoverController).GetMethod("Start", own).Invoke(Raj.mc, null);
+			float x0 = X;
+			p.Do(right, "wait 0.5");
+			Assert.True(X > x0 + 5f);
+			p.Do(left, "wait 0.5");
+			Assert.True(X < x0 - 5f);
 		}
 	}
 }

@@ -476,7 +476,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void AliensDieOnlyByBugsThatMayAttackAndNotWhileBowling()
+	public void AliensDieByBugsThatMayAttackOrWhileBowlingByBalls()
 	{
 		using (Play p = Player()) {
 			Begin(p);
@@ -501,6 +501,19 @@ public class RunTests
 			p.Do("wait 1");
 			Assert.Equal("1", p.Stat("SessionAliensKilled"));
 			Assert.Equal("4", p.Stat("SessionScore"));
+
+			// while bowling, an alien ahead on its path is shot down by a ball from the leader
+			Alien ahead = PrefabPool.Pop(Gamelogic.Instance.alienPrefab, null).GetComponent<Alien>();
+			AlienWaypoints path = new GameObject("Path").AddComponent<AlienWaypoints>();
+			path.enabled = false;
+			path.waypoints = new[] { new GameObject("A").transform, new GameObject("B").transform };
+			path.waypoints[0].position = Raj.transform.position + Vector3.forward * 150f;
+			path.waypoints[1].position = Raj.transform.position + Vector3.forward * 400f;
+			ahead.SetWaypoints(path);
+			Bowling.BowlingInUse = true;
+			p.Do("wait 1.2");
+			Assert.False(ahead.collider.enabled);
+			Assert.Equal("2", p.Stat("SessionAliensKilled"));
 		}
 	}
 

@@ -36,9 +36,4 @@ public class CharacterBoosterLevels
 		}
 		return string.Join(";", pairs.ToArray());
 	}
-
-	public override string ToString()
-	{
-		return Parse(this);
-	}
 }

@@ -33,7 +33,7 @@ public static class Extensions
 
 	public static string GetAttribute(this XmlNode n, string name, string def)
 	{
-		XmlAttribute a = n.Attributes == null ? null : n.Attributes[name];
+		XmlAttribute a = n.Attributes[name];
 		return a == null ? def : a.Value;
 	}
 

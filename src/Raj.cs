@@ -206,7 +206,10 @@ public class Raj : MonoBehaviour {
         }
 
         // Entering a save zone (Win fragments): while Gamelogic.RajInSaveZone the common bugs leave saved.
-        if (MapGenerator.Instance.CurrentFragmentState == States.Win && lastFragmentState != States.Win) Gamelogic.Instance.OnRajArrivedToSaveZone();
+        if (MapGenerator.Instance.CurrentFragmentState == States.Win && lastFragmentState != States.Win) {
+            Gamelogic.Instance.OnRajArrivedToSaveZone();
+            PickupManager.Instance.StopSpeedBoost();
+        }
         lastFragmentState = MapGenerator.Instance.CurrentFragmentState;
 
         accelerationTime += Time.deltaTime;

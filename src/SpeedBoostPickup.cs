@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The rocket: the flock flies high in arrow formation at a raised speed. The head start uses it
-/// with a very long duration, so the boost also ends where the flock reaches a save zone.
+/// with a very long duration, until the flock reaches a save zone (PickupManager.StopSpeedBoost).
 /// </summary>
 public class SpeedBoostPickup : Pickup {
 
@@ -14,12 +14,6 @@ public class SpeedBoostPickup : Pickup {
         Raj.Instance.ChangeVerticalSpace(Raj.eHeightLevel.boostFly, false);
         Bogyo.formation = true;
         AudioManager.Play(AudioManager.SFX.rocket);
-    }
-
-    public override void UpdateEffect() {
-        if (MapGenerator.Instance.CurrentFragmentState == States.Win) {
-            Stop();
-        }
     }
 
     public override void OnDurationEnd() {

@@ -73,7 +73,7 @@ public class MenuRulesTests
 		CharacterBoosterLevels l = CharacterBoosterLevels.Parse("respawn:2;coinBonus:1");
 		Assert.Equal(2, l[Booster.eBoosterType.respawn]);
 		Assert.Equal(0, l[Booster.eBoosterType.gemFreq]);
-		Assert.Equal(l.ToString(), CharacterBoosterLevels.Parse(CharacterBoosterLevels.Parse(l)).ToString());
+		Assert.Equal(CharacterBoosterLevels.Parse(l), CharacterBoosterLevels.Parse(CharacterBoosterLevels.Parse(CharacterBoosterLevels.Parse(l))));
 
 		using (Play p = new Play()) {
 			p.Do("wait 0.1");

@@ -64,19 +64,30 @@ public class TrapTests
 
 	static void Dive(Play p) { p.Do("swipe 400 300 400 100 0.3", "wait 1.5"); Assert.Equal(Raj.eHeightLevel.ground, Raj.currentHeightLevel); }
 
+	static Vector3 Ahead(float x, float z) { return Mover.position + new Vector3(x, 0f, z); }
+
 	[Fact]
 	public void R7_TrapsAndEnemiesKillBugsInTheirWayAndTheShieldProtects()
 	{
-		string[] traps = { "TrapMines", "TrapFire", "TrapPlasma", "TrapWalls", "TrapPredators", "TrapHoming" };
-		foreach (string trap in traps) {
+		// each in the flock's way: a flamer holding its full flame, a timed fire entering full
+		var traps = new (string name, System.Action put)[] {
+			("mines", () => Lay("TrapMines", 100f)),
+			("flamer", () => Trap<Flamer>(null, Ahead(-40f, 200f), 90f).holdingTime = 5f),
+			("timed fire", () => Trap<FixedTimedFire>(null, Ahead(40f, 150f), -90f).CurrentState = FixedTimedFire.States.Active),
+			("plasma generator", () => Trap<PlasmaGenerator>(null, Ahead(0f, 150f))),
+			("plasma web", () => Trap<PlasmaWeb>(null, Ahead(0f, 150f))),
+			("wall", () => Trap<WallTrap>(null, Ahead(0f, 100f))),
+			("predator from the side", () => Trap<PredatorFromSide>(null, Ahead(0f, 150f))),
+			("predator from under", () => Trap<PredatorFromUnder>(null, Ahead(0f, 150f))),
+			("homing enemy", () => Trap<HomingEnemy>(null, Ahead(-50f, 250f))),
+		};
+		foreach (var trap in traps) {
 			using (Play p = Run()) {
 				List<Bogyo> flock = Raj.boids.ToList();
-				Lay(trap, 100f);
+				trap.put();
 				p.Do("wait 5");
-				Assert.True(Dead(flock) > 0, trap + " killed nobody");
+				Assert.True(Dead(flock) > 0, trap.name + " killed nobody");
 				Assert.Equal(flock.Count - Dead(flock), Raj.boids.Count(flock.Contains));
-				if (trap == "TrapMines")
-					Assert.True(Object.FindObjectsOfType<Mine>().Length > 0);
 			}
 		}
 		using (Play p = Run()) {
@@ -85,7 +96,8 @@ public class TrapTests
 			Assert.True(Shield.ShieldOn);
 			List<Bogyo> flock = Raj.boids.ToList();
 			Lay("TrapMines", 100f);
-			Lay("TrapPlasma", 350f);
+			Trap<PlasmaGenerator>(null, Mover.position + new Vector3(0f, 0f, 120f));
+			Trap<PlasmaWeb>(null, Mover.position + new Vector3(0f, 0f, 250f));
 			p.Do("wait 4");
 			Assert.Equal(0, Dead(flock));
 			Assert.True(Object.FindObjectsOfType<Mine>().Length > 0);
@@ -214,9 +226,24 @@ public class TrapTests
 			Laser laser = Trap<Laser>(Mover, new Vector3(-45f, -25f, 0f));
 			p.Do("wait 0.1");
 			Assert.False(laser.enabled);
+			// rising out of the beam frees the bug and the smoke fades away
 			Bogyo target = Raj.boids.Last();
 			laser.SetTarget(target);
 			Assert.True(target.inLaser && laser.lr.gameObject.activeSelf);
+			p.Do("wait 0.7");
+			Assert.NotNull(target.GetComponentInChildren<LaserSmoke>());
+			p.Do("swipe 400 100 400 300 0.3", "wait 1");
+			Assert.True(target.isAlive);
+			Assert.False(target.inLaser);
+			Assert.Equal(1f, target.freedom);
+			Assert.False(laser.lr.gameObject.activeSelf);
+			p.Do("wait 2.5");
+			Assert.Null(target.GetComponentInChildren<LaserSmoke>());
+
+			// held on the ground for its duration, it dies
+			Dive(p);
+			target = Raj.boids.Last();
+			laser.SetTarget(target);
 			p.Do("wait 1");
 			Assert.True(target.isAlive);
 			Assert.NotNull(target.GetComponentInChildren<LaserSmoke>());
@@ -225,18 +252,12 @@ public class TrapTests
 			Assert.False(laser.lr.gameObject.activeSelf);
 			Assert.False(laser.enabled);
 
+			// a shield keeps the hold from ever killing
 			PickupManager.Instance.pickupDict[Pickup.ePickupType.shield].UseWithoutPickup();
 			target = Raj.boids.Last();
 			laser.SetTarget(target);
 			p.Do("wait 3");
 			Assert.True(target.isAlive && target.inLaser && laser.lr.gameObject.activeSelf);
-			p.Do("swipe 400 100 400 300 0.3", "wait 1");
-			Assert.True(target.isAlive);
-			Assert.False(target.inLaser);
-			Assert.Equal(1f, target.freedom);
-			Assert.False(laser.lr.gameObject.activeSelf);
-			p.Do("wait 2.5");
-			Assert.Null(target.GetComponentInChildren<LaserSmoke>());
 		}
 	}
 }

@@ -3,10 +3,10 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// R7, traps and enemies, played through the host: a run is started from the menu, then a trap
-// fragment's content (or one trap) is put in front of the flock the way the fragment streams it
-// in. Then the rules: the timed fire's cycle, the plasma generator's capture, block and recycle,
-// the wall, invulnerability and Laser.SetTarget.
+// R7, traps and enemies, played through the host: a run is started from the menu, then a trap (or
+// a trap fragment's content) is taken from the pool and put in the flock's way, as a fragment
+// streams it in. Then the rules: the timed fire's cycle, the plasma generator's capture, block and
+// recycle, the wall, invulnerability and Laser.SetTarget.
 public class TrapTests
 {
 	// A returning player's run on a fixed track, its flock grown by eight common bugs (as food
@@ -96,8 +96,8 @@ public class TrapTests
 			Assert.True(Shield.ShieldOn);
 			List<Bogyo> flock = Raj.boids.ToList();
 			Lay("TrapMines", 100f);
-			Trap<PlasmaGenerator>(null, Mover.position + new Vector3(0f, 0f, 120f));
-			Trap<PlasmaWeb>(null, Mover.position + new Vector3(0f, 0f, 250f));
+			Trap<PlasmaGenerator>(null, Ahead(0f, 120f));
+			Trap<PlasmaWeb>(null, Ahead(0f, 250f));
 			p.Do("wait 4");
 			Assert.Equal(0, Dead(flock));
 			Assert.True(Object.FindObjectsOfType<Mine>().Length > 0);
@@ -183,7 +183,7 @@ public class TrapTests
 	{
 		using (Play p = Run()) {
 			List<Bogyo> flock = Raj.boids.ToList();
-			WallTrap wall = Trap<WallTrap>(null, Mover.position + new Vector3(0f, 0f, 60f));
+			WallTrap wall = Trap<WallTrap>(null, Ahead(0f, 60f));
 			p.Do("wait 1");
 			Assert.True(Raj.transform.position.z > wall.transform.position.z + 10f);
 			List<Bogyo> held = flock.Where(b => b.isAlive && Mathf.Abs(b.transform.position.z - wall.transform.position.z) < 5f).ToList();
@@ -194,7 +194,7 @@ public class TrapTests
 		using (Play p = Run()) {
 			Dive(p);
 			List<Bogyo> flock = Raj.boids.ToList();
-			WallTrap wall = Trap<WallTrap>(null, Mover.position + new Vector3(0f, 0f, 60f));
+			WallTrap wall = Trap<WallTrap>(null, Ahead(0f, 60f));
 			p.Do("wait 1.5");
 			Assert.Equal(0, Dead(flock));
 			Assert.All(flock, b => Assert.True(b.transform.position.z > wall.transform.position.z));

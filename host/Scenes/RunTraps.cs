@@ -164,6 +164,7 @@ public static class RunTraps
 	{
 		GameObject go = Kit.Prefab("PlasmaGenerator");
 		PlasmaGenerator pg = go.AddComponent<PlasmaGenerator>();
+		go.layer = RunScene.TrapLayer;
 		CapsuleCollider c = go.AddComponent<CapsuleCollider>();
 		c.isTrigger = true;
 		c.radius = 8f;
@@ -302,6 +303,7 @@ public static class RunTraps
 
 	static BoxCollider Box(GameObject go, Vector3 size, Vector3 center)
 	{
+		go.layer = RunScene.TrapLayer;
 		BoxCollider c = go.AddComponent<BoxCollider>();
 		c.size = size;
 		c.center = center;

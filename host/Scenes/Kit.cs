@@ -53,6 +53,46 @@ public static class Kit
 	// A prefab asset root named name (never live; Instantiate gives live copies); build under it.
 	public static GameObject Prefab(string name) { return EngineDriver.MakePrefab(name); }
 
+	// A trigger box collider of the given size about center on go, which goes on layer.
+	public static BoxCollider Box(GameObject go, Vector3 size, Vector3 center, int layer = 0)
+	{
+		go.layer = layer;
+		BoxCollider c = go.AddComponent<BoxCollider>();
+		c.size = size;
+		c.center = center;
+		c.isTrigger = true;
+		return c;
+	}
+
+	// A blank model (mesh renderer of the named material) named "Model" under parent.
+	public static MeshRenderer Model(Transform parent, string material)
+	{
+		MeshRenderer r = Add<MeshRenderer>("Model", parent);
+		r.material = Mat(material);
+		return r;
+	}
+
+	// An Animation on go with blank clips of the given names and length; the first is its clip.
+	public static Animation Anim(GameObject go, float length, params string[] clips)
+	{
+		Animation a = go.AddComponent<Animation>();
+		foreach (string c in clips)
+			a.AddClip(Clip(c, length), c);
+		a.clip = a[clips[0]].clip;
+		return a;
+	}
+
+	// A SoundEffect for sfx under the AudioManager audio, one blank clip per length (named sfx, or sfx0, sfx1...).
+	public static SoundEffect Sfx(Transform audio, AudioManager.SFX sfx, params float[] lengths)
+	{
+		SoundEffect se = Add<SoundEffect>(sfx.ToString(), audio);
+		se.sfx = sfx;
+		se.clips = new AudioClip[lengths.Length];
+		for (int i = 0; i < lengths.Length; i++)
+			se.clips[i] = Sound(lengths.Length == 1 ? sfx.ToString() : sfx + "" + i, lengths[i]);
+		return se;
+	}
+
 	// The descendant of t named name (depth first), or null.
 	public static Transform Child(Transform t, string name)
 	{

@@ -90,9 +90,7 @@ public static class MenuScene
 	{
 		foreach (AudioManager.SFX sfx in System.Enum.GetValues(typeof(AudioManager.SFX))) {
 			bool loop = sfx == AudioManager.SFX.music || sfx == AudioManager.SFX.menu_music || sfx == AudioManager.SFX.nature;
-			SoundEffect se = Kit.Add<SoundEffect>(sfx.ToString(), parent);
-			se.sfx = sfx;
-			se.clips = new AudioClip[] { Kit.Sound(sfx.ToString(), loop ? 30f : 0.5f) };
+			SoundEffect se = Kit.Sfx(parent, sfx, loop ? 30f : 0.5f);
 			se.playDuration = loop ? 1000f : -1f;
 			se.singleton = loop;
 		}
@@ -337,9 +335,8 @@ public static class MenuScene
 			Item(icons, eShopItem.superBoosterPack, "Super Booster Pack", "Five of each booster", "bvsa_superboosterpack", 399, 0)
 		};
 
-		GameObject ec = Kit.Prefab("EarnItem");
-		ec.AddComponent<UIListItemContainer>();
-		EarnCoinsItemTemplate r = ec.AddComponent<EarnCoinsItemTemplate>();
+		EarnCoinsItemTemplate r = ListItem<EarnCoinsItemTemplate>("EarnItem");
+		GameObject ec = r.gameObject;
 		r.defaultIcon = Kit.Obj("DefaultIcon", ec.transform);
 		r.NameLbl = Kit.Label("ItemNameLbl", ec.transform);
 		r.DescrLbl = Kit.Label("ItemDescrLbl", ec.transform);
@@ -360,12 +357,19 @@ public static class MenuScene
 		};
 	}
 
-	// A shop list record prefab (coin or booster tab).
-	static GameObject ShopRecord(string name)
+	// A list record prefab named name: its container and its template T.
+	static T ListItem<T>(string name) where T : Component
 	{
 		GameObject go = Kit.Prefab(name);
 		go.AddComponent<UIListItemContainer>();
-		ShopItemTemplate r = go.AddComponent<ShopItemTemplate>();
+		return go.AddComponent<T>();
+	}
+
+	// A shop list record prefab (coin or booster tab).
+	static GameObject ShopRecord(string name)
+	{
+		ShopItemTemplate r = ListItem<ShopItemTemplate>(name);
+		GameObject go = r.gameObject;
 		r.defaultIcon = Kit.Obj("DefaultIcon", go.transform);
 		r.NameLbl = Kit.Label("ItemNameLbl", go.transform);
 		r.DescrLbl = Kit.Label("ItemDescrLbl", go.transform);
@@ -422,9 +426,8 @@ public static class MenuScene
 	// The hero-room card prefab: one booster of the shown hero, with its upgrade button.
 	static CharacterSheetCard SkillCard()
 	{
-		GameObject go = Kit.Prefab("SkillCard");
-		go.AddComponent<UIListItemContainer>();
-		CharacterSheetCard card = go.AddComponent<CharacterSheetCard>();
+		CharacterSheetCard card = ListItem<CharacterSheetCard>("SkillCard");
+		GameObject go = card.gameObject;
 		card.nameLbl = Kit.Label("SkillNameLbl", go.transform);
 		card.levelLbl = Kit.Label("SkillLevelLbl", go.transform);
 		card.valueLbl = Kit.Label("SkillValueLbl", go.transform);

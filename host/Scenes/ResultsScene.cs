@@ -78,8 +78,8 @@ public static class ResultsScene
 		mg.cap = Kit.Obj("Cap", m);
 		mg.sunBurstRay = Kit.Obj("SunBurstRay", m);
 		mg.alienShake = Kit.Obj("AlienShake", m);
-		Anim(Kit.Obj("Alien", mg.alienShake.transform), "shake");
-		mg.giftAnim = Anim(Kit.Obj("Gift", m), "gift");
+		Kit.Anim(Kit.Obj("Alien", mg.alienShake.transform), 1f, "shake");
+		mg.giftAnim = Kit.Anim(Kit.Obj("Gift", m), 1f, "gift");
 		mg.gift_headStart = Kit.Obj("GiftHeadStart", m);
 		mg.gift_goldenAlien = Kit.Obj("GiftGoldenAlien", m);
 		mg.gift_doubleCoin = Kit.Obj("GiftDoubleCoin", m);
@@ -101,40 +101,22 @@ public static class ResultsScene
 		ip.okBtn = Kit.Button("InfoOkBtn", ip.transform, "OK");
 
 		Transform audio = Kit.Add<AudioManager>("AudioManager", root).transform;
-		Sfx(audio, AudioManager.SFX.click, 0.2f);
-		Sfx(audio, AudioManager.SFX.back, 0.2f);
-		Sfx(audio, AudioManager.SFX.buy, 0.5f);
-		Sfx(audio, AudioManager.SFX.error, 0.5f);
-		Sfx(audio, AudioManager.SFX.scoring, 1.5f);
-		Sfx(audio, AudioManager.SFX.reward, 1f).delay = 0.2f;
-		Sfx(audio, AudioManager.SFX.reward_flop, 0.5f);
+		Kit.Sfx(audio, AudioManager.SFX.click, 0.2f);
+		Kit.Sfx(audio, AudioManager.SFX.back, 0.2f);
+		Kit.Sfx(audio, AudioManager.SFX.buy, 0.5f);
+		Kit.Sfx(audio, AudioManager.SFX.error, 0.5f);
+		Kit.Sfx(audio, AudioManager.SFX.scoring, 1.5f);
+		Kit.Sfx(audio, AudioManager.SFX.reward, 1f).delay = 0.2f;
+		Kit.Sfx(audio, AudioManager.SFX.reward_flop, 0.5f);
 		// the counting loops until ResultsScreen stops it; one at a time
-		SoundEffect counting = Sfx(audio, AudioManager.SFX.counting, 0.1f);
+		SoundEffect counting = Kit.Sfx(audio, AudioManager.SFX.counting, 0.1f);
 		counting.playDuration = 1000f;
 		counting.singleton = true;
 		// the box rattles through its clips in random order
-		SoundEffect shake = Sfx(audio, AudioManager.SFX.shake, 0.3f, 0.2f, 0.4f);
+		SoundEffect shake = Kit.Sfx(audio, AudioManager.SFX.shake, 0.3f, 0.2f, 0.4f);
 		shake.playAllClip = true;
 		shake.playRandomClip = true;
 		shake.priority = 64;
-	}
-
-	static Animation Anim(GameObject go, string clip)
-	{
-		Animation a = go.AddComponent<Animation>();
-		a.clip = Kit.Clip(clip);
-		return a;
-	}
-
-	// A SoundEffect child of the AudioManager with one blank clip per length (named sfx, or sfx0, sfx1...).
-	static SoundEffect Sfx(Transform audio, AudioManager.SFX sfx, params float[] lengths)
-	{
-		SoundEffect se = Kit.Add<SoundEffect>(sfx.ToString(), audio);
-		se.sfx = sfx;
-		se.clips = new AudioClip[lengths.Length];
-		for (int i = 0; i < lengths.Length; i++)
-			se.clips[i] = Kit.Sound(lengths.Length == 1 ? sfx.ToString() : sfx + "" + i, lengths[i]);
-		return se;
 	}
 
 	static Character[] Heroes()

@@ -45,7 +45,7 @@ public static class RunScene
 		logic.foodPrefab = FoodPrefab();
 		logic.alienPrefab = AlienPrefab();
 		logic.bowlingBallPrefab = Kit.Prefab("BowlingBall");
-		Look(logic.bowlingBallPrefab.transform, "ball");
+		Kit.Model(logic.bowlingBallPrefab.transform, "ball");
 
 		Raj raj = RajRig();
 		MapGenerator gen = Generator(raj, mover, logic, gem);
@@ -61,12 +61,12 @@ public static class RunScene
 		((CoinMagnet)pm.pickupPrefabs[0]).EffectPrefab = Kit.Prefab("MagnetEffect");
 
 		Tutorial tut = Kit.Add<Tutorial>("Tutorial");
-		tut.fader = Anim(Kit.Obj("Fader", tut.transform), 1f, "fade");
-		Anim(Kit.Add<LightEffect>("LightEffect").gameObject, 0.5f, "darkFlash");
+		tut.fader = Kit.Anim(Kit.Obj("Fader", tut.transform), 1f, "fade");
+		Kit.Anim(Kit.Add<LightEffect>("LightEffect").gameObject, 0.5f, "darkFlash");
 		gen.kamuFAK = Kit.Add<KamuGrassGenerator>("Grass");
 		gen.kamuFAK.grassPrefab = Kit.Prefab("GrassTuft");
 		gen.kamuFAK.spacing = 100f;
-		Look(gen.kamuFAK.grassPrefab.transform, "grass");
+		Kit.Model(gen.kamuFAK.grassPrefab.transform, "grass");
 		RunToys.Build();
 	}
 
@@ -126,13 +126,12 @@ public static class RunScene
 		GameObject go = Kit.Prefab(name);
 		Character c = go.AddComponent<Character>();
 		c.Name = name;
-		go.layer = BugLayer;
 		Bogyo b = go.AddComponent<Bogyo>();
-		Box(go, 4f);
+		Kit.Box(go, Vector3.one * 4f, Vector3.zero, BugLayer);
 		go.AddComponent<Teleporter>();
 		b.visual = Kit.Obj("Visual", go.transform).transform;
-		Anim(b.visual.gameObject, 1f, "idle", "fly", "run", "attack");
-		Look(b.visual, "bug");
+		Kit.Anim(b.visual.gameObject, 1f, "idle", "fly", "run", "attack");
+		Kit.Model(b.visual, "bug");
 		return c;
 	}
 
@@ -236,8 +235,8 @@ public static class RunScene
 		Spline s = go.AddComponent<Spline>();
 		s.width = TrackWidth;
 		Nodes(s, Vector3.zero, Vector3.forward * length);
-		s.path_renderer = Look(go.transform, "path");
-		s.pathEdge_renderer = Look(go.transform, "pathEdge");
+		s.path_renderer = Kit.Model(go.transform, "path");
+		s.pathEdge_renderer = Kit.Model(go.transform, "pathEdge");
 		CachedFragment cf = go.AddComponent<CachedFragment>();
 		cf.posList = new List<Vector3>();
 		cf.rotList = new List<Quaternion>();
@@ -311,64 +310,62 @@ public static class RunScene
 
 	// ---- track content ----
 
+	// A prefab named name carrying T in a trigger box of edge size on layer.
+	static T Item<T>(string name, float size, int layer = 0) where T : Component
+	{
+		GameObject go = Kit.Prefab(name);
+		T c = go.AddComponent<T>();
+		Kit.Box(go, Vector3.one * size, Vector3.zero, layer);
+		return c;
+	}
+
 	static GameObject CoinPrefab()
 	{
-		GameObject go = Kit.Prefab("Coin");
-		go.AddComponent<Coin>().coinType = Coin.eCoinType.coin;
-		Box(go, 6f);
-		Look(Kit.Obj("Visual", go.transform).transform, "coin");
-		return go;
+		Coin c = Item<Coin>("Coin", 6f);
+		c.coinType = Coin.eCoinType.coin;
+		Kit.Model(Kit.Obj("Visual", c.transform).transform, "coin");
+		return c.gameObject;
 	}
 
 	static GameObject Gem(string name)
 	{
-		GameObject go = Kit.Prefab(name);
-		go.AddComponent<Coin>().coinType = Coin.eCoinType.gem;
-		Box(go, 6f);
-		Transform v = Kit.Obj("Visual", go.transform).transform;
-		Anim(Look(v, "gem").gameObject, 1f, "spin");
-		return go;
+		Coin c = Item<Coin>(name, 6f);
+		c.coinType = Coin.eCoinType.gem;
+		Transform v = Kit.Obj("Visual", c.transform).transform;
+		Kit.Anim(Kit.Model(v, "gem").gameObject, 1f, "spin");
+		return c.gameObject;
 	}
 
 	static GameObject FoodPrefab()
 	{
-		GameObject go = Kit.Prefab("Food");
-		go.layer = CoinLayer;
-		Food food = go.AddComponent<Food>();
-		Box(go, 8f);
-		food.visualAnimation = Anim(Kit.Obj("Cube", go.transform), 1f, "hover");
-		Look(food.visualAnimation.transform, "cube");
-		food.ps = Kit.Add<ParticleSystem>("Burst", go.transform);
-		return go;
+		Food food = Item<Food>("Food", 8f, CoinLayer);
+		food.visualAnimation = Kit.Anim(Kit.Obj("Cube", food.transform), 1f, "hover");
+		Kit.Model(food.visualAnimation.transform, "cube");
+		food.ps = Kit.Add<ParticleSystem>("Burst", food.transform);
+		return food.gameObject;
 	}
 
 	static GameObject AlienPrefab()
 	{
-		GameObject go = Kit.Prefab("Alien");
-		go.layer = CoinLayer;
-		Alien a = go.AddComponent<Alien>();
-		Box(go, 8f);
-		a.visual = Kit.Obj("Visual", go.transform).transform;
-		a.anims = Anim(a.visual.gameObject, 1f, "idle", "run1", "run2", "killed");
-		Look(a.visual, "alien");
-		a.killerPivot = Kit.Obj("KillerPivot", go.transform).transform;
+		Alien a = Item<Alien>("Alien", 8f, CoinLayer);
+		a.visual = Kit.Obj("Visual", a.transform).transform;
+		a.anims = Kit.Anim(a.visual.gameObject, 1f, "idle", "run1", "run2", "killed");
+		Kit.Model(a.visual, "alien");
+		a.killerPivot = Kit.Obj("KillerPivot", a.transform).transform;
 		a.killerPivot.localPosition = new Vector3(0f, 2f, -3f);
 		a.goldMaterial = Kit.Mat("gold");
 		a.goldenCoinRewards = new[] { 5, 10, 25 };
 		a.goldenCoinProbabilityParams = new[] { 0.6f, 0.9f, 1f };
-		return go;
+		return a.gameObject;
 	}
 
 	static Pickup PickupPrefab<T>(string name, Pickup.ePickupType type) where T : Pickup
 	{
-		GameObject go = Kit.Prefab(name);
-		go.layer = CoinLayer;
-		T p = go.AddComponent<T>();
+		T p = Item<T>(name, 8f, CoinLayer);
 		p.PickupType = type;
 		p.DefaultDuration = 10f;
 		p.DefaultCoinNumberForAbility = 40;
-		Box(go, 8f);
-		Look(Anim(Kit.Obj("Visual", go.transform), 1f, "float").transform, name);
+		Kit.Model(Kit.Anim(Kit.Obj("Visual", p.transform), 1f, "float").transform, name);
 		return p;
 	}
 
@@ -439,36 +436,7 @@ public static class RunScene
 		Transform t = Kit.Add<AudioManager>("AudioManager").transform;
 		foreach (AudioManager.SFX sfx in System.Enum.GetValues(typeof(AudioManager.SFX))) {
 			bool loop = sfx == AudioManager.SFX.flap || sfx == AudioManager.SFX.run || sfx == AudioManager.SFX.music;
-			SoundEffect se = Kit.Add<SoundEffect>(sfx.ToString(), t);
-			se.sfx = sfx;
-			se.clips = new AudioClip[] { Kit.Sound(sfx.ToString(), loop ? 30f : sfx == AudioManager.SFX.stash ? 2f : 0.5f) };
-			se.singleton = loop;
+			Kit.Sfx(t, sfx, loop ? 30f : sfx == AudioManager.SFX.stash ? 2f : 0.5f).singleton = loop;
 		}
-	}
-
-	// A trigger box of the given edge length on go.
-	static void Box(GameObject go, float size)
-	{
-		BoxCollider c = go.AddComponent<BoxCollider>();
-		c.size = Vector3.one * size;
-		c.isTrigger = true;
-	}
-
-	// A blank model (mesh renderer) named "Model" under parent.
-	static Renderer Look(Transform parent, string material)
-	{
-		MeshRenderer r = Kit.Add<MeshRenderer>("Model", parent);
-		r.material = Kit.Mat(material);
-		return r;
-	}
-
-	// An Animation on go with blank clips of the given names and length; the first is its clip.
-	static Animation Anim(GameObject go, float length, params string[] clips)
-	{
-		Animation a = go.AddComponent<Animation>();
-		foreach (string c in clips)
-			a.AddClip(Kit.Clip(c, length), c);
-		a.clip = a[clips[0]].clip;
-		return a;
 	}
 }

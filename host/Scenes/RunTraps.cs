@@ -78,13 +78,13 @@ public static class RunTraps
 		GameObject go = Kit.Prefab("UFO");
 		UFO u = go.AddComponent<UFO>();
 		go.AddComponent<Teleporter>();
-		Model(go.transform, "ufo");
+		Kit.Model(go.transform, "ufo");
 		u.szirena = Kit.Add<ParticleSystem>("Siren", go.transform);
 		u.szirena.playOnAwake = false;
 		u.minePivot = Kit.Obj("MinePivot", go.transform).transform;
 		u.minePivot.localPosition = new Vector3(0f, -3f, 0f);
 		u.ray = Kit.Obj("Ray", go.transform);
-		Model(u.ray.transform, "ray");
+		Kit.Model(u.ray.transform, "ray");
 		u.minePrefab = Mine();
 		return go;
 	}
@@ -95,11 +95,11 @@ public static class RunTraps
 		GameObject go = Kit.Prefab("Mine");
 		Mine m = go.AddComponent<Mine>();
 		go.AddComponent<Teleporter>();
-		Box(go, new Vector3(8f, 8f, 8f), Vector3.zero);
+		Kit.Box(go, new Vector3(8f, 8f, 8f), Vector3.zero, RunScene.TrapLayer);
 		m.ps = Burst("Blast", go.transform);
 		m.visual = Kit.Obj("Visual", go.transform).transform;
-		m.mineIdle = Anim(m.visual.gameObject, "mineIdle");
-		Model(Kit.Obj("Body", m.visual).transform, "mine");
+		m.mineIdle = Kit.Anim(m.visual.gameObject, 1f, "mineIdle");
+		Kit.Model(Kit.Obj("Body", m.visual).transform, "mine");
 		return m.gameObject;
 	}
 
@@ -152,7 +152,7 @@ public static class RunTraps
 		GameObject go = Kit.Prefab(name);
 		go.AddComponent<MeshRenderer>().material = Kit.Mat(name);
 		go.AddComponent<ScriptEnabler>();
-		Box(go, new Vector3(16f, 40f, 50f), new Vector3(0f, -10f, 25f));
+		Kit.Box(go, new Vector3(16f, 40f, 50f), new Vector3(0f, -10f, 25f), RunScene.TrapLayer);
 		return go;
 	}
 
@@ -170,14 +170,14 @@ public static class RunTraps
 		c.radius = 8f;
 		c.height = 50f;
 		c.center = new Vector3(0f, -5f, 0f);
-		Model(go.transform, "plasmaGenerator");
+		Kit.Model(go.transform, "plasmaGenerator");
 		pg.killPivot = Kit.Obj("KillPivot", go.transform).transform;
 		pg.killPivot.localPosition = new Vector3(0f, 15f, 0f);
 		pg.magnetLevel = Kit.Obj("MagnetLevel", go.transform).transform;
 		pg.magnetLevel.localPosition = new Vector3(0f, -12f, 0f);
 		pg.ps = Burst("Plasma", go.transform);
 		pg.plate = Kit.Obj("Plate", go.transform).transform;
-		Model(pg.plate, "plate");
+		Kit.Model(pg.plate, "plate");
 		return go;
 	}
 
@@ -186,14 +186,14 @@ public static class RunTraps
 	{
 		GameObject go = Kit.Prefab("PlasmaWeb");
 		PlasmaWeb w = go.AddComponent<PlasmaWeb>();
-		Box(go, new Vector3(30f, 40f, 4f), new Vector3(0f, -10f, 0f));
-		w.animated = Anim(Kit.Obj("Web", go.transform), "PokIdle", "PokFeszit");
+		Kit.Box(go, new Vector3(30f, 40f, 4f), new Vector3(0f, -10f, 0f), RunScene.TrapLayer);
+		w.animated = Kit.Anim(Kit.Obj("Web", go.transform), 1f, "PokIdle", "PokFeszit");
 		w.armature = Kit.Obj("Armature", w.animated.transform).transform;
 		for (int i = 0; i < 4; i++)
 			Kit.Obj("Bone", Kit.Obj("Bone", w.armature).transform);
-		Model(w.animated.transform, "web");
+		Kit.Model(w.animated.transform, "web");
 		w.plasmaCubePrefab = Kit.Prefab("PlasmaCube");
-		Model(w.plasmaCubePrefab.transform, "plasmaCube");
+		Kit.Model(w.plasmaCubePrefab.transform, "plasmaCube");
 		return go;
 	}
 
@@ -205,8 +205,8 @@ public static class RunTraps
 	{
 		GameObject go = Kit.Prefab("WallTrap");
 		go.AddComponent<WallTrap>();
-		Box(go, new Vector3(40f, 40f, 4f), new Vector3(0f, -10f, 0f));
-		Model(go.transform, "wall");
+		Kit.Box(go, new Vector3(40f, 40f, 4f), new Vector3(0f, -10f, 0f), RunScene.TrapLayer);
+		Kit.Model(go.transform, "wall");
 		return go;
 	}
 
@@ -250,14 +250,14 @@ public static class RunTraps
 	static Collider AmbushTrigger()
 	{
 		GameObject go = Kit.Prefab("AmbushTrigger");
-		return Box(go, new Vector3(80f, 40f, 10f), new Vector3(0f, -10f, -15f));
+		return Kit.Box(go, new Vector3(80f, 40f, 10f), new Vector3(0f, -10f, -15f), RunScene.TrapLayer);
 	}
 
 	static GameObject Jaw(Vector3 size, Vector3 center)
 	{
 		GameObject go = Kit.Prefab("Jaw");
-		Box(go, size, center);
-		Model(go.transform, "jaw");
+		Kit.Box(go, size, center, RunScene.TrapLayer);
+		Kit.Model(go.transform, "jaw");
 		return go;
 	}
 
@@ -268,13 +268,13 @@ public static class RunTraps
 	static GameObject Homing()
 	{
 		GameObject go = Kit.Prefab("HomingEnemy");
-		Box(go, new Vector3(80f, 40f, 10f), new Vector3(50f, -10f, -150f));
+		Kit.Box(go, new Vector3(80f, 40f, 10f), new Vector3(50f, -10f, -150f), RunScene.TrapLayer);
 		HomingEnemy h = go.AddComponent<HomingEnemy>();
 		h.visual = Kit.Obj("Visual", go.transform).transform;
-		Model(h.visual, "turret");
+		Kit.Model(h.visual, "turret");
 		h.missile = Burst("Missile", go.transform).transform;
 		Burst("Blast", h.missile);
-		Model(h.missile, "missile");
+		Kit.Model(h.missile, "missile");
 		h.missile.gameObject.SetActive(false);
 		return go;
 	}
@@ -287,7 +287,7 @@ public static class RunTraps
 	{
 		GameObject go = Kit.Prefab("Laser");
 		Laser l = go.AddComponent<Laser>();
-		Model(go.transform, "laserTurret");
+		Kit.Model(go.transform, "laserTurret");
 		l.pivot = Kit.Obj("Pivot", go.transform).transform;
 		l.pivot.localPosition = new Vector3(0f, 3f, 2f);
 		l.lr = Kit.Add<LineRenderer>("Beam", go.transform);
@@ -301,35 +301,11 @@ public static class RunTraps
 
 	// ---- small parts ----
 
-	static BoxCollider Box(GameObject go, Vector3 size, Vector3 center)
-	{
-		go.layer = RunScene.TrapLayer;
-		BoxCollider c = go.AddComponent<BoxCollider>();
-		c.size = size;
-		c.center = center;
-		c.isTrigger = true;
-		return c;
-	}
-
-	static void Model(Transform parent, string material)
-	{
-		Kit.Add<MeshRenderer>("Model", parent).material = Kit.Mat(material);
-	}
-
 	// A particle effect named name that waits to be played.
 	static ParticleSystem Burst(string name, Transform parent)
 	{
 		ParticleSystem ps = Kit.Add<ParticleSystem>(name, parent);
 		ps.playOnAwake = false;
 		return ps;
-	}
-
-	static Animation Anim(GameObject go, params string[] clips)
-	{
-		Animation a = go.AddComponent<Animation>();
-		foreach (string c in clips)
-			a.AddClip(Kit.Clip(c, 1f), c);
-		a.clip = a[clips[0]].clip;
-		return a;
 	}
 }

@@ -95,13 +95,7 @@ public class MenuRulesTests
 	{
 		using (Play p = new Play("Coins", 100, "BestScore", 1000)) {
 			p.Do("wait 0.1");
-			UserStats.IngameSessionStart();
-			UserStats.SessionScore = 800;
-			UserStats.ScoreMultiplier = 1.5f;
-			UserStats.SessionCoins = 40;
-			UserStats.CoinMultiplier = 2f;
-			UserStats.SessionBugsSaved = 3;
-			UserStats.IngameSessionEnd(true);
+			Play.EndSession(true, 800, scoreMulti: 1.5f, coins: 40, coinMulti: 2f, saved: 3);
 			p.Restart();
 			Assert.Equal("1200", p.Stat("BestScore"));
 			Assert.Equal("180", p.Stat("Coins"));
@@ -110,9 +104,7 @@ public class MenuRulesTests
 			Assert.Equal("1", p.Stat("PlayedSessions"));
 			Assert.Equal("0", p.Stat("SessionScore"));
 
-			UserStats.IngameSessionStart();
-			UserStats.SessionScore = 100;
-			UserStats.IngameSessionEnd(true);
+			Play.EndSession(true, 100);
 			Assert.Equal("1200", p.Saved("BestScore"));
 			Assert.Equal("2", p.Saved("PlayedSessions"));
 		}

@@ -5,6 +5,25 @@ using Xunit;
 // the scripts' first-launch stats: Buzz (hero 1) unlocked at once and leading, Scout (3) behind.
 public class MenuTests
 {
+	// The screen a tap on button opens once the main menu has come up.
+	static string Open(Play p, string button)
+	{
+		return p.Do("wait 1", "tap " + button, "wait 1", "show");
+	}
+
+	// A tap on button short of coins: an error sound, then the shop.
+	static void ShortOfCoins(Play p, string button)
+	{
+		Assert.Contains("sound error", p.Do("tap " + button, "show"));
+		Assert.Contains("button CoinsTabBtn", p.Do("wait 1", "show"));
+	}
+
+	// The commands lead back to the main menu.
+	static void BackToMain(Play p, params string[] commands)
+	{
+		Assert.Contains("button PlayBtn", p.Do(commands) + p.Do("show"));
+	}
+
 	[Fact]
 	public void M1_MainMenuShowsScoresTeamMultiplierCoinsAndMusic()
 	{
@@ -101,7 +120,7 @@ public class MenuTests
 	public void M5_HeroRoomUpgradesSlidesAndGoesBack()
 	{
 		using (Play p = new Play("Coins", 700)) {
-			string s = p.Do("wait 1", "tap HeroRoomBtn", "wait 1", "show");
+			string s = Open(p, "HeroRoomBtn");
 			Assert.Contains("label SkillNameLbl \"Rocket Time\"", s);
 			Assert.Contains("label SkillLevelLbl \"Level 0/5\"", s);
 
@@ -115,12 +134,10 @@ public class MenuTests
 			Assert.Contains("label SkillNameLbl \"Shield Time\"", s);
 			Assert.DoesNotContain("Rocket Time", s);
 
-			Assert.Contains("sound error", p.Do("tap UpgradeBtn", "show"));
-			Assert.Contains("button CoinsTabBtn", p.Do("wait 1", "show"));
+			ShortOfCoins(p, "UpgradeBtn");
 			Assert.Equal("200", p.Stat("Coins"));
 
-			s = p.Do("tap ShopExitBtn", "wait 1", "tap SheetBackBtn", "wait 1", "show");
-			Assert.Contains("button PlayBtn", s);
+			BackToMain(p, "tap ShopExitBtn", "wait 1", "tap SheetBackBtn", "wait 1");
 		}
 	}
 
@@ -134,11 +151,9 @@ public class MenuTests
 			Assert.Equal("500", p.Stat("Coins"));
 			Assert.Equal("1", p.Saved("bHeadStartCount"));
 
-			Assert.Contains("sound error", p.Do("tap GoldenAlienBtn", "show"));
-			Assert.Contains("button CoinsTabBtn", p.Do("wait 1", "show"));
+			ShortOfCoins(p, "GoldenAlienBtn");
 
-			s = p.Do("tap ShopExitBtn", "wait 1", "tap BoosterBackBtn", "wait 1", "show");
-			Assert.Contains("button PlayBtn", s);
+			BackToMain(p, "tap ShopExitBtn", "wait 1", "tap BoosterBackBtn", "wait 1");
 			Assert.Empty(BoosterManager.activeBoosters);
 
 			s = p.Do("tap PlayBtn", "wait 1", "tap BoosterStartBtn", "show");
@@ -147,7 +162,7 @@ public class MenuTests
 			Assert.Contains(Booster.eBoosterType.headStart, BoosterManager.activeBoosters);
 		}
 		using (Play p = new Play()) {
-			string s = p.Do("wait 1", "tap PlayBtn", "wait 1", "show");
+			string s = Open(p, "PlayBtn");
 			Assert.Contains("button TiltBtn \"Tilt\"", s);
 			Assert.DoesNotContain("BoosterStartBtn", s);
 			Assert.Contains("scene MapGeneratorTest", p.Do("tap TiltBtn", "show"));
@@ -159,7 +174,7 @@ public class MenuTests
 	public void M7_ShopRefusesPurchasesAndCreditsEarnItemsOnce()
 	{
 		using (Play p = new Play("Coins", 100)) {
-			string s = p.Do("wait 1", "tap ShopBtn", "wait 1", "show");
+			string s = Open(p, "ShopBtn");
 			Assert.Contains("label ItemNameLbl \"Coin Pack 1\"", s);
 			Assert.Contains("label ItemNameLbl \"Save-Me Pack\"", s);
 			Assert.Contains("text ItemPriceText \"BUY\"", s);
@@ -182,7 +197,7 @@ public class MenuTests
 			s = p.Do("tap BoostersTabBtn", "wait 1", "show");
 			Assert.Contains("label ItemNameLbl \"Coin Doubler\"", s);
 
-			Assert.Contains("button PlayBtn", p.Do("tap ShopExitBtn", "wait 1", "show"));
+			BackToMain(p, "tap ShopExitBtn", "wait 1");
 			p.Restart();
 			Assert.DoesNotContain("\"Like\"", p.Do("wait 1", "tap ShopBtn", "tap EarnTabBtn", "wait 1", "show"));
 		}
@@ -192,7 +207,7 @@ public class MenuTests
 	public void M8_SettingsToggleAndSave()
 	{
 		using (Play p = new Play()) {
-			string s = p.Do("wait 1", "tap SettingsBtn", "wait 1", "show");
+			string s = Open(p, "SettingsBtn");
 			Assert.Contains("button MusicBtn \"Music: On\"", s);
 
 			s = p.Do("tap MusicBtn", "tap SoundBtn", "tap TutorialBtn", "tap SettingsTapBtn", "show");
@@ -206,7 +221,7 @@ public class MenuTests
 			Assert.Equal("2", p.Saved("settings_control"));
 			Assert.Equal(MoverController.ControlType.lr1, SettingsMenu.Control);
 
-			Assert.Contains("button PlayBtn", p.Do("tap SettingsBackBtn", "wait 1", "show"));
+			BackToMain(p, "tap SettingsBackBtn", "wait 1");
 		}
 	}
 
@@ -226,15 +241,15 @@ public class MenuTests
 	public void M10_PrizesAndQuitPopupsOpenAndClose()
 	{
 		using (Play p = new Play()) {
-			string s = p.Do("wait 1", "tap TeamMultiBtn", "wait 1", "show");
+			string s = Open(p, "TeamMultiBtn");
 			Assert.Contains("label Prize1Lbl", s);
 			Assert.DoesNotContain("PlayBtn", s);
-			Assert.Contains("button PlayBtn", p.Do("tap PrizesBackBtn", "wait 1", "show"));
+			BackToMain(p, "tap PrizesBackBtn", "wait 1");
 
 			s = p.Do("key Escape", "wait 1", "show");
 			Assert.Contains("label QuitLbl \"Quit the game?\"", s);
 			Assert.DoesNotContain("PlayBtn", s);
-			Assert.Contains("button PlayBtn", p.Do("key Escape", "wait 1", "show"));
+			BackToMain(p, "key Escape", "wait 1");
 
 			Assert.Contains("[Quit]", p.Do("key Escape", "wait 1", "tap QuitYesBtn"));
 		}

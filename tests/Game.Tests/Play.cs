@@ -64,6 +64,24 @@ public sealed class Play : IDisposable
 		}
 	}
 
+	// A run's figures folded into the saved stats as the run's end folds them (userExit: quit from
+	// the pause menu).
+	public static void EndSession(bool userExit, int score, float scoreMulti = 1f, int coins = 0, float coinMulti = 1f,
+		int bonus = 0, float distance = 0f, int aliens = 0, int saved = 0, int gems = 0)
+	{
+		UserStats.IngameSessionStart();
+		UserStats.SessionScore = score;
+		UserStats.ScoreMultiplier = scoreMulti;
+		UserStats.SessionCoins = coins;
+		UserStats.CoinMultiplier = coinMulti;
+		UserStats.CoinBonus = bonus;
+		UserStats.SessionDistance = distance;
+		UserStats.SessionAliensKilled = aliens;
+		UserStats.SessionBugsSaved = saved;
+		UserStats.SessionGems = gems;
+		UserStats.IngameSessionEnd(userExit);
+	}
+
 	// A figure as `stats` prints it.
 	public string Stat(string name)
 	{

@@ -19,17 +19,7 @@ public class ResultsTests
 	static void EndRun(Play p, int score, float scoreMulti = 1f, int coins = 0, float coinMulti = 1f, int bonus = 0,
 		float distance = 0f, int aliens = 0, int saved = 0, int gems = 0)
 	{
-		UserStats.IngameSessionStart();
-		UserStats.SessionScore = score;
-		UserStats.ScoreMultiplier = scoreMulti;
-		UserStats.SessionCoins = coins;
-		UserStats.CoinMultiplier = coinMulti;
-		UserStats.CoinBonus = bonus;
-		UserStats.SessionDistance = distance;
-		UserStats.SessionAliensKilled = aliens;
-		UserStats.SessionBugsSaved = saved;
-		UserStats.SessionGems = gems;
-		UserStats.IngameSessionEnd(false);
+		Play.EndSession(false, score, scoreMulti, coins, coinMulti, bonus, distance, aliens, saved, gems);
 		Application.LoadLevel("Results");
 		p.Do("wait 0.4");
 	}
@@ -248,8 +238,7 @@ public class ResultsTests
 	public void Audio_FreeChannels_PriorityTakeOver_DelayLoopClipsSingleton()
 	{
 		using Play p = new Play();
-		AudioManager am = Audio(2, out Dictionary<AudioManager.SFX, SoundEffect> fx);
-		AudioSource[] ch = am.GetComponents<AudioSource>();
+		AudioSource[] ch = Audio(2);
 		AudioManager.Play(AudioManager.SFX.click);
 		AudioManager.Play(AudioManager.SFX.coin);
 		Assert.All(ch, c => Assert.True(c.isPlaying));
@@ -287,8 +276,7 @@ public class ResultsTests
 	public void Audio_StopAndPause_MuteBySettings()
 	{
 		using Play p = new Play();
-		AudioManager am = Audio(4, out Dictionary<AudioManager.SFX, SoundEffect> fx);
-		AudioSource[] ch = am.GetComponents<AudioSource>();
+		AudioSource[] ch = Audio(4);
 		AudioManager.Play(AudioManager.SFX.music);
 		AudioManager.Play(AudioManager.SFX.counting);
 		AudioManager.PlayDelayed(AudioManager.SFX.gem, 0.3f);
@@ -314,16 +302,16 @@ public class ResultsTests
 		Assert.True(System.Array.Find(ch, c => c.isPlaying && c.clip.name == "music0").mute);
 	}
 
-	// In a scene of its own, an AudioManager of the given channel count with effects to test: simple
+	// The channels of an AudioManager of the given channel count, in a scene of its own, with effects to test: simple
 	// ones (click 1 s, priority 0; coin 1 s, 128; gem 1 s, 0; error 0.5 s, 200), a delayed one (reward, 0.3 s), looping music
 	// (singleton, not pausable), a looping counting and a shake of three clips played in turn.
-	static AudioManager Audio(int channels, out Dictionary<AudioManager.SFX, SoundEffect> fx)
+	static AudioSource[] Audio(int channels)
 	{
 		EngineDriver.RegisterScene("Audio", () => { });
 		EngineDriver.LoadScene("Audio");
 		GameObject go = new GameObject("TestAudio");
 		go.SetActive(false);
-		fx = new Dictionary<AudioManager.SFX, SoundEffect>();
+		Dictionary<AudioManager.SFX, SoundEffect> fx = new Dictionary<AudioManager.SFX, SoundEffect>();
 		foreach (AudioManager.SFX s in new[] { AudioManager.SFX.click, AudioManager.SFX.coin, AudioManager.SFX.gem,
 			AudioManager.SFX.error, AudioManager.SFX.reward, AudioManager.SFX.music, AudioManager.SFX.counting, AudioManager.SFX.shake }) {
 			GameObject c = new GameObject(s.ToString());
@@ -347,6 +335,6 @@ public class ResultsTests
 		AudioManager am = go.AddComponent<AudioManager>();
 		am.ChannelsCount = channels;
 		go.SetActive(true);
-		return am;
+		return am.GetComponents<AudioSource>();
 	}
 }

@@ -13,24 +13,18 @@ namespace UnityEngine
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go.transform; } }
         public override string name { get { return go.name; } set { go.name = value; } }
-        public string tag { get { return go.tag; } set { go.tag = value; } }
 
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public void SendMessage(string methodName) { go.SendMessage(methodName, null); }
-        public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
 
         public Collider collider { get { return go.collider; } }
         public Renderer renderer { get { return go.renderer; } }
         public Camera camera { get { return go.camera; } }
         public Animation animation { get { return go.animation; } }
         public ParticleSystem particleSystem { get { return go.particleSystem; } }
-        public AudioSource audio { get { return go.audio; } }
-        public Rigidbody rigidbody { get { return go.rigidbody; } }
 
         // Engine components that react to being enabled and active (play on awake and the like).
         internal virtual void EngineEnable() { }

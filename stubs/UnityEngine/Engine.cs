@@ -241,7 +241,6 @@ namespace UnityEngine
             objects.RemoveAll(g => g.destroyed || g.transform.root.gameObject.asset);
             Compact();
             currentScene = name;
-            Time.levelLoadTime = Time.time;
             loading = true;
             try {
                 build();

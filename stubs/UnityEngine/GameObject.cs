@@ -12,8 +12,6 @@ namespace UnityEngine
         internal bool dontDestroy;
         readonly Transform tr;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -29,7 +27,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public bool activeSelf { get { return activeSelf_; } }
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
         public bool activeInHierarchy
         {
@@ -116,15 +113,6 @@ namespace UnityEngine
             foreach (Transform child in tr.children) child.go.Collect(list, includeInactive);
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null); }
-
-        public void SendMessage(string methodName, object value)
-        {
-            foreach (Component c in comps.ToArray()) {
-                if (c is MonoBehaviour mb && !c.destroyed) Engine.Call(mb, Engine.Lookup(c.GetType(), methodName, value == null ? null : value.GetType()), value);
-            }
-        }
-
         public void SampleAnimation(AnimationClip clip, float time)
         {
             // Placeholder clips carry no curves, so sampling leaves the pose as it is.
@@ -143,9 +131,6 @@ namespace UnityEngine
             g.AddComponent<MeshRenderer>();
             switch (type) {
                 case PrimitiveType.Sphere: g.AddComponent<SphereCollider>(); break;
-                case PrimitiveType.Capsule: case PrimitiveType.Cylinder: g.AddComponent<CapsuleCollider>(); break;
-                case PrimitiveType.Cube: g.AddComponent<BoxCollider>(); break;
-                default: g.AddComponent<MeshCollider>(); break;
             }
             return g;
         }
@@ -155,7 +140,6 @@ namespace UnityEngine
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
         public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         internal float clipLength;
         public float length { get { return clipLength; } }
-        public float frameRate = 30f;
         public WrapMode wrapMode;
     }
 
@@ -28,11 +27,9 @@ namespace UnityEngine
         public string name { get; set; }
         public AnimationClip clip { get; private set; }
         public float speed { get; set; } = 1f;
-        public float weight { get; set; } = 1f;
         public WrapMode wrapMode { get; set; }
         public float length { get { return clip.length; } }
         public bool enabled { get { Tick(); return playing; } set { if (value) Begin(); else playing = false; } }
-        public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 
         public float time
         {
@@ -92,8 +89,6 @@ namespace UnityEngine
             if (clip == null) clip = newClip;
         }
 
-        public int GetClipCount() { return clips.Length; }
-
         public AnimationState this[string name]
         {
             get {
@@ -116,8 +111,6 @@ namespace UnityEngine
         }
 
         public bool Play() { return clip != null && Play(clip.name); }
-        public bool Play(PlayMode mode) { return Play(); }
-        public bool Play(string animation, PlayMode mode) { return Play(animation); }
 
         public bool Play(string animation)
         {
@@ -132,18 +125,12 @@ namespace UnityEngine
 
         public void Stop() { foreach (AnimationState s in states.Values) s.Halt(); }
 
-        public void Stop(string name) { this[name]?.Halt(); }
-
         public void Rewind() { foreach (AnimationState s in states.Values) s.time = 0f; }
-
-        public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
 
         public bool isPlaying
         {
             get { foreach (AnimationState s in states.Values) if (s.enabled) return true; return false; }
         }
-
-        public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 
         internal override void EngineEnable() { if (playAutomatically && clip != null) Play(); }
     }
@@ -152,18 +139,13 @@ namespace UnityEngine
     {
         public float duration = 5f;
         public float startLifetime = 5f;
-        public float startSpeed = 5f;
-        public float startSize = 1f;
         public Color startColor = new Color(1f, 1f, 1f, 1f);
         public bool loop = true;
         public bool playOnAwake = true;
-        public bool enableEmission = true;
         [System.NonSerialized] internal bool playing;
         [System.NonSerialized] float startClock;
 
         public bool isPlaying { get { return playing && (loop || Time.time - startClock < duration + startLifetime); } }
-        public bool isStopped { get { return !isPlaying; } }
-        public float time { get { return playing ? (Time.time - startClock) % duration : 0f; } }
 
         public void Play() { Play(true); }
 
@@ -178,8 +160,6 @@ namespace UnityEngine
 
         public void Stop() { Stop(true); }
         public void Stop(bool withChildren) { foreach (ParticleSystem p in Family(withChildren)) p.playing = false; }
-        public void Clear() { Clear(true); }
-        public void Clear(bool withChildren) { Stop(withChildren); }
 
         ParticleSystem[] Family(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }
 

@@ -141,7 +141,7 @@ namespace UnityEngine
             for (Type t = type; t != typeof(Component) && t != typeof(MonoBehaviour) && t != null; t = t.BaseType) {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
                     if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-                    if (engine || f.IsPublic || f.IsDefined(typeof(SerializeField), true)) list.Add(f);
+                    if (engine || f.IsPublic) list.Add(f);
                 }
             }
             if (typeof(Behaviour).IsAssignableFrom(type) && !engine) list.Add(typeof(Behaviour).GetField("enabledFlag", BindingFlags.Instance | BindingFlags.NonPublic));

@@ -86,21 +86,10 @@ namespace UnityEngine
         }
     }
 
-    public class MeshCollider : Collider
-    {
-        public Mesh sharedMesh;
-        public bool convex;
-        internal override Vector3 LocalCenter { get { return sharedMesh != null ? sharedMesh.bounds.center : Vector3.zero; } }
-        internal override Vector3 LocalExtents { get { return sharedMesh != null ? sharedMesh.bounds.extents : new Vector3(0.5f, 0.5f, 0.5f); } }
-    }
-
     public class Rigidbody : Component
     {
         public bool isKinematic;
         public bool useGravity = true;
-        public float mass = 1f;
-        public Vector3 velocity;
-        public Vector3 angularVelocity;
     }
 
     public struct RaycastHit
@@ -108,9 +97,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
-        public Vector3 normal { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public struct LayerMask
@@ -123,12 +109,7 @@ namespace UnityEngine
             builtIn.CopyTo(names, 0);
         }
 
-        public int value { get; set; }
-        public static implicit operator int(LayerMask m) { return m.value; }
-        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
-
         public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] ?? "" : ""; }
     }
 
     public static class Physics
@@ -142,7 +123,6 @@ namespace UnityEngine
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ignored[layer1, layer2]; }
 
         public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, float.PositiveInfinity, -1); }
-        public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray, distance, -1); }
 
         public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
         {
@@ -152,20 +132,6 @@ namespace UnityEngine
                 if (c.Live && (layerMask & (1 << c.go.layer)) != 0 && c.go.layer != 2 && c.Raycast(ray, out hit, distance)) hits.Add(hit);
             }
             return hits.ToArray();
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, -1); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, -1); }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
-        {
-            hitInfo = new RaycastHit();
-            bool any = false;
-            foreach (RaycastHit h in RaycastAll(ray, distance, layerMask)) {
-                if (!any || h.distance < hitInfo.distance) hitInfo = h;
-                any = true;
-            }
-            return any;
         }
 
         internal static void Clear() { touching.Clear(); live.Clear(); }

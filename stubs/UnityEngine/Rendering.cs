@@ -21,15 +21,7 @@ namespace UnityEngine
             }
             set { sharedMaterial = value; ownMaterial = true; }
         }
-        public Material[] sharedMaterials
-        {
-            get { return sharedMaterial == null ? new Material[0] : new[] { sharedMaterial }; }
-            set { sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
-        }
-        public Material[] materials { get { return material == null ? new Material[0] : new[] { material }; } set { sharedMaterials = value; } }
         public bool castShadows = true;
-        public bool receiveShadows = true;
-        public bool isVisible { get { return visible; } }
 
         public Bounds bounds
         {
@@ -86,8 +78,6 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         Vector3[] positions = new Vector3[2];
-        public bool useWorldSpace = true;
-        public void SetVertexCount(int count) { Array.Resize(ref positions, count); }
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
         public Vector3 GetPosition(int index) { return positions[index]; }
     }
@@ -95,19 +85,14 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
-        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
     }
 
     public class TextMesh : Component
     {
         public string text = "";
-        public Color color;
     }
 
-    public class Shader : Object
-    {
-        public static Shader Find(string name) { return new Shader { name = name }; }
-    }
+    public class Shader : Object { }
 
     public class Material : Object
     {

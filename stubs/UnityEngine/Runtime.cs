@@ -15,10 +15,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-        internal static float levelLoadTime;
 
         internal static void Advance(float frameTime)
         {
@@ -31,7 +27,7 @@ namespace UnityEngine
 
         internal static void Clear()
         {
-            time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = levelLoadTime = 0f;
+            time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
             timeScale = 1f;
             frameCount = 0;
         }
@@ -120,12 +116,7 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return now.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return now.Contains(key) && !before.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return !now.Contains(key) && before.Contains(key); }
         public static bool GetKey(string name) { return GetKey(Code(name)); }
-        public static bool GetKeyDown(string name) { return GetKeyDown(Code(name)); }
-        public static bool GetKeyUp(string name) { return GetKeyUp(Code(name)); }
-        public static bool anyKey { get { return now.Count > 0 || touchCount > 0; } }
-        public static bool anyKeyDown { get { foreach (KeyCode k in now) if (!before.Contains(k)) return true; return false; } }
 
         public static float GetAxis(string axisName)
         {
@@ -140,13 +131,7 @@ namespace UnityEngine
 
         public static int touchCount { get { return current.Length; } }
         public static Touch[] touches { get { return (Touch[])current.Clone(); } }
-        public static Touch GetTouch(int index) { return current[index]; }
-        public static bool multiTouchEnabled { get; set; } = true;
         public static Vector3 mousePosition { get { return mouse; } }
-        public static bool GetMouseButton(int button) { return button == 0 && current.Length > 0 && current[0].phase != TouchPhase.Ended; }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && current.Length > 0 && current[0].phase == TouchPhase.Began; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && current.Length > 0 && current[0].phase == TouchPhase.Ended; }
-        public static Vector3 acceleration { get { return acc; } }
         public static int accelerationEventCount { get { return 1; } }
         public static AccelerationEvent[] accelerationEvents { get { return new[] { GetAccelerationEvent(0) }; } }
         public static AccelerationEvent GetAccelerationEvent(int index) { return new AccelerationEvent { acceleration = acc, deltaTime = Time.unscaledDeltaTime }; }
@@ -156,7 +141,6 @@ namespace UnityEngine
     {
         public static int width { get; internal set; } = 800;
         public static int height { get; internal set; } = 480;
-        public static float dpi { get { return 160f; } }
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
 
@@ -171,17 +155,12 @@ namespace UnityEngine
         internal string scene;
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
     }
 
     public static class Application
     {
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static string loadedLevelName { get { return Engine.currentScene; } }
-        public static bool isLoadingLevel { get { return Engine.pendingScene != null || Engine.pendingAsync != null; } }
 
         public static void LoadLevel(string name) { Engine.pendingScene = name; }
 
@@ -211,13 +190,9 @@ namespace UnityEngine
         public static void SetString(string key, string value) { values[key] = value; }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { object v; return values.TryGetValue(key, out v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static float GetFloat(string key, float defaultValue) { object v; return values.TryGetValue(key, out v) && v is float f ? f : defaultValue; }
-        public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { object v; return values.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static void DeleteKey(string key) { values.Remove(key); }
-        public static void DeleteAll() { values.Clear(); }
         internal static void Clear() { values.Clear(); }
 
         // One line per key: type letter, tab, escaped key, tab, escaped value.
@@ -267,10 +242,7 @@ namespace UnityEngine
     {
         public static bool isDebugBuild { get { return false; } }
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Engine.Report(exception); }
 
         public static void LogError(object message)

@@ -7,7 +7,6 @@ namespace UnityEngine.SocialPlatforms
 {
     public interface IUserProfile
     {
-        string userName { get; }
         string id { get; }
     }
 
@@ -22,7 +21,6 @@ namespace UnityEngine.SocialPlatforms
         void ReportProgress(Action<bool> callback);
         string id { get; set; }
         double percentCompleted { get; set; }
-        bool completed { get; }
     }
 }
 
@@ -33,7 +31,6 @@ namespace UnityEngine
         sealed class LocalUser : ILocalUser
         {
             public bool authenticated { get; set; }
-            public string userName { get { return "Local User"; } }
             public string id { get { return "1000"; } }
 
             public void Authenticate(Action<bool> callback)
@@ -47,7 +44,6 @@ namespace UnityEngine
         {
             public string id { get; set; }
             public double percentCompleted { get; set; }
-            public bool completed { get { return percentCompleted >= 100.0; } }
             public void ReportProgress(Action<bool> callback) { Social.ReportProgress(id, percentCompleted, callback); }
         }
 

@@ -6,7 +6,7 @@ public delegate void EZInputDelegate(ref POINTER_INFO ptr);
 
 public struct POINTER_INFO
 {
-	public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP }
+	public enum INPUT_EVENT { TAP = 3 }
 
 	public INPUT_EVENT evt;
 	public object targetObj;
@@ -14,7 +14,7 @@ public struct POINTER_INFO
 
 public static class UIButtonColor
 {
-	public enum State { Normal, Hover, Pressed, Disabled }
+	public enum State { Normal, Hover }
 }
 
 public class UIButton : MonoBehaviour
@@ -65,12 +65,6 @@ public class UIScrollList : MonoBehaviour
 	private float scrollPos;
 
 	public float ScrollPosition { get { return scrollPos; } set { scrollPos = Mathf.Clamp01(value); } }
-	public int Count { get { return items.Count; } }
-
-	public IUIListObject GetItem(int index)
-	{
-		return items[index];
-	}
 
 	public void AddItem(GameObject itemGO)
 	{

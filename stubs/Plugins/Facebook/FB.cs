@@ -4,7 +4,6 @@ using UnityEngine;
 
 namespace Facebook
 {
-	public delegate void InitDelegate();
 	public delegate void FacebookDelegate(FBResult result);
 }
 
@@ -22,15 +21,7 @@ public class FBResult
 
 public static class FB
 {
-	public static bool IsInitialized { get; private set; }
 	public static bool IsLoggedIn { get { return false; } }
-
-	public static void Init(Facebook.InitDelegate onInitComplete)
-	{
-		IsInitialized = true;
-		if (onInitComplete != null)
-			onInitComplete();
-	}
 
 	public static void Login(string scope, Facebook.FacebookDelegate callback)
 	{

@@ -9,7 +9,6 @@ public static class HZInterstitialAd
 
 	public static void setDisplayListener(AdDisplayListener l) { listener = l; }
 	public static bool isAvailable(string tag) { return false; }
-	public static void fetch(string tag) { Debug.Log("Heyzap: no interstitial to fetch"); }
 
 	public static void show(string tag)
 	{
@@ -21,17 +20,11 @@ public static class HZInterstitialAd
 
 public static class HZIncentivizedAd
 {
-	public delegate void AdDisplayListener(string state, string tag);
-	private static AdDisplayListener listener;
-
-	public static void setDisplayListener(AdDisplayListener l) { listener = l; }
 	public static bool isAvailable(string tag) { return false; }
 	public static void fetch(string tag) { Debug.Log("Heyzap: no video to fetch"); }
 
 	public static void show(string tag)
 	{
 		Debug.Log("Heyzap: no video available");
-		if (listener != null)
-			listener("failed", tag);
 	}
 }

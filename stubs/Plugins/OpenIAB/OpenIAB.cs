@@ -7,7 +7,6 @@ namespace OnePF
 {
 	public class Options
 	{
-		public Dictionary<string, string> storeKeys = new Dictionary<string, string>();
 	}
 
 	public class Purchase
@@ -31,10 +30,8 @@ namespace OnePF
 	public class Inventory
 	{
 		private List<SkuDetails> skus = new List<SkuDetails>();
-		private List<Purchase> purchases = new List<Purchase>();
 
 		public List<SkuDetails> GetAllAvailableSkus() { return skus; }
-		public List<Purchase> GetAllPurchases() { return purchases; }
 	}
 
 	public static class OpenIABEventManager
@@ -48,14 +45,12 @@ namespace OnePF
 		public static event Action<string> consumePurchaseFailedEvent;
 		public static event Action<string> transactionRestoredEvent;
 #pragma warning restore 67
-		public static event Action restoreSucceededEvent;
 
 		internal static void BillingSupported() { if (billingSupportedEvent != null) billingSupportedEvent(); }
 		internal static void InventoryQueried(Inventory inv) { if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(inv); }
 		internal static void PurchaseSucceeded(Purchase p) { if (purchaseSucceededEvent != null) purchaseSucceededEvent(p); }
 		internal static void PurchaseFailed(int code, string msg) { if (purchaseFailedEvent != null) purchaseFailedEvent(code, msg); }
 		internal static void ConsumeSucceeded(Purchase p) { if (consumePurchaseSucceededEvent != null) consumePurchaseSucceededEvent(p); }
-		internal static void RestoreSucceeded() { if (restoreSucceededEvent != null) restoreSucceededEvent(); }
 	}
 
 	public static class OpenIAB
@@ -89,12 +84,6 @@ namespace OnePF
 		public static void consumeProduct(Purchase purchase)
 		{
 			OpenIABPump.Post(() => OpenIABEventManager.ConsumeSucceeded(purchase));
-		}
-
-		// Nothing was ever bought, so nothing is restored.
-		public static void restoreTransactions()
-		{
-			OpenIABPump.Post(OpenIABEventManager.RestoreSucceeded);
 		}
 	}
 

@@ -414,7 +414,8 @@ public class ResultsScreen : MonoBehaviour
         scoreAndShare.Add(cupPanel.transform);
         scoreAndShare.Add(scorePanel.transform);
         scoreAndShare.Add(coinPanel.transform);
-        scoreAndShare.Add(doubleCoinBtn.gameObject.transform);
+        if (!UserStats.HasDoubleCoin)
+            scoreAndShare.Add(doubleCoinBtn.gameObject.transform);
         scoreAndShare.Add(corePanel.transform);
 
         scoreAndShare.Add(shareBtn.gameObject.transform);

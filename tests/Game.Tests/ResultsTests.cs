@@ -149,6 +149,11 @@ public class ResultsTests
 		p.Do("tap DoubleCoinBtn", "wait 0.5");
 		Assert.Equal("True", p.Stat("HasDoubleCoin"));
 		Assert.Equal("1", p.Saved("HDC"));
+		Assert.Null(Shown(p, "DoubleCoinBtn"));
+		EndRun(p, score: 100);	// owned and saved: the next results come in without it
+		p.Do("wait 2");
+		Assert.NotNull(Shown(p, "MainMenuBtn"));
+		Assert.Null(Shown(p, "DoubleCoinBtn"));
 	}
 
 	[Fact]

@@ -139,6 +139,8 @@ public class Bogyo : MonoBehaviour
 	{
 		Food food = c.GetComponent<Food>();
 		if (isAlive && food) food.PickedUp();
+		Laser laser = c.GetComponent<Laser>();
+		if (isAlive && laser && !laser.enabled) laser.SetTarget(this);
 	}
 
 	/// <summary>

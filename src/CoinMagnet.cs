@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The magnet pickup: while it runs, coins are pulled to the flock (Coin.MagnetOn).
+/// The magnet pickup: collected, it hands itself to Raj.PickUpCoinMagnet, whose CoinMagnetEffect
+/// pulls coins to the flock (Coin.MagnetOn) for the pickup's duration.
 /// </summary>
 public class CoinMagnet : Pickup {
 
@@ -14,13 +15,12 @@ public class CoinMagnet : Pickup {
     }
 
     public override void OnCollected() {
-        Coin.MagnetOn = true;
+        Raj.Instance.PickUpCoinMagnet(this);
         AudioManager.Play(AudioManager.SFX.magnet_start);
     }
 
     public override void OnDurationEnd() {
         base.OnDurationEnd();
-        Coin.MagnetOn = false;
         AudioManager.Play(AudioManager.SFX.magnet_stop);
     }
 }

@@ -20,6 +20,7 @@ public class CoinMagnetEffect : MonoBehaviour {
     }
 
     void Update() {
+        if (Raj.Instance.Stopped) return;
         Time -= UnityEngine.Time.deltaTime;
         if (Time <= 0f) {
             Destroy(this);

@@ -43,6 +43,7 @@ public class Laser : MonoBehaviour
             enabled = true;
             target.inLaser = true;
             kill = true;
+            AudioManager.Play(AudioManager.SFX.laser);
         }
     }
 

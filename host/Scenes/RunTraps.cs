@@ -51,7 +51,6 @@ public static class RunTraps
 		RunScene.Coins(f, coin, 0f, 60f, 6, 12f);
 		hard.Add(f);
 
-		// the laser fires only when its public SetTarget is called (no script calls it)
 		f = RunScene.Fragment("TrapLaser", 300f, 30f, 30f);
 		RunScene.Place(f, Laser(), new Vector3(-45f, -25f, 150f));
 		RunScene.Coins(f, coin, 0f, 100f, 8, 12f);
@@ -281,11 +280,13 @@ public static class RunTraps
 
 	// ---- laser ----
 
-	// A ground turret: SetTarget holds a bug on the ground in its beam for two seconds and kills it
+	// A ground turret: a bug running into its reach across the track (Bogyo.OnTriggerEnter calls
+	// SetTarget) is held on the ground in its beam for two seconds and killed
 	// (smoking after half a second); a shield resets the hold, rising out of the beam frees the bug.
 	static GameObject Laser()
 	{
 		GameObject go = Kit.Prefab("Laser");
+		Kit.Box(go, new Vector3(100f, 30f, 20f), new Vector3(45f, 0f, 0f), RunScene.TrapLayer);
 		Laser l = go.AddComponent<Laser>();
 		Kit.Model(go.transform, "laserTurret");
 		l.pivot = Kit.Obj("Pivot", go.transform).transform;

@@ -155,7 +155,8 @@ public class RunTests
 			p.Do("wait 10");
 			int away = int.Parse(p.Stat("SessionCoins")) - c0;
 			PickupManager.Instance.pickupDict[Pickup.ePickupType.magnet].UseWithoutPickup();
-			Assert.True(Coin.MagnetOn);
+			p.Do("wait 0.1");
+			Assert.True(Coin.MagnetOn && Raj.GetComponent<CoinMagnetEffect>());
 			c0 = int.Parse(p.Stat("SessionCoins"));
 			p.Do("wait 10");
 			Assert.True(int.Parse(p.Stat("SessionCoins")) - c0 > away + 5);

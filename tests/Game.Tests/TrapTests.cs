@@ -102,6 +102,20 @@ public class TrapTests
 			Assert.Equal(0, Dead(flock));
 			Assert.True(Object.FindObjectsOfType<Mine>().Length > 0);
 		}
+		using (Play p = Run()) {	// the laser takes a running bug that comes into its reach
+			Dive(p);
+			List<Bogyo> flock = Raj.boids.ToList();
+			Lay("TrapLaser", -100f);
+			Laser laser = Object.FindObjectsOfType<Laser>().Single();
+			for (int i = 0; i < 30 && !laser.GetTarget(); i++)
+				p.Do("wait 0.1");
+			Assert.Contains("sound laser", p.Do("show"));
+			Bogyo held = laser.GetTarget();
+			Assert.True(flock.Contains(held) && held.inLaser && held.isAlive);
+			p.Do("wait 2");
+			Assert.True(held.Killed);
+			Assert.Equal(1, Dead(flock));
+		}
 	}
 
 	[Fact]
@@ -224,6 +238,7 @@ public class TrapTests
 		using (Play p = Run()) {
 			Dive(p);
 			Laser laser = Trap<Laser>(Mover, new Vector3(-45f, -25f, 0f));
+			laser.collider.enabled = false;	// out of reach: the test picks the targets
 			p.Do("wait 0.1");
 			Assert.False(laser.enabled);
 			// rising out of the beam frees the bug and the smoke fades away

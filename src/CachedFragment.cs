@@ -112,6 +112,8 @@ public sealed class CachedFragment : Teleporter, IMapFragment {
   }
 
   void Update() {
+    // Content comes in only once the piece stands in its final place.
+    if (MapGenerator.Instance && MapGenerator.Instance.IsWaiting(MapFragment)) return;
     if (Cam.Instance && Cam.Instance.Camera) {
       var maxZ = Cam.Instance.Camera.transform.position.z + visibilityMaxZ;
       var minZ = Cam.Instance.Camera.transform.position.z + visibilityMinZ;

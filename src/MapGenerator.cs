@@ -184,6 +184,15 @@ public class MapGenerator : MonoBehaviour, IMapFragmentProvider
         return mf;
     }
 
+    /// <summary>
+    /// A piece still waiting here is not in its final place: SetCurrent chains it onto its
+    /// predecessor's real end (after a crossroads, the branch taken) when it takes it.
+    /// </summary>
+    public bool IsWaiting(MapFragment mf)
+    {
+        return pregeneratedFragments.Contains(mf);
+    }
+
     public void InsertSaveFragment()
     {
     }

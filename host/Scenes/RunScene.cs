@@ -88,7 +88,7 @@ public static class RunScene
 		raj.heroFormation = new Transform[3];
 		for (int i = 0; i < 3; i++) {
 			raj.heroFormation[i] = Kit.Obj("HeroPlace" + i, go.transform).transform;
-			raj.heroFormation[i].localPosition = new Vector3((i - 1) * 6f, 0f, 0f);
+			raj.heroFormation[i].localPosition = new Vector3(i == 2 ? -6f : i * 6f, 0f, 0f);	// the leader on the centre line
 		}
 		// an arrow pointing ahead: the leader at its tip, the others in pairs behind
 		raj.arrowFormation = new Transform[raj.maxBogyo];
@@ -295,11 +295,12 @@ public static class RunScene
 			Place(f, coin, new Vector3(x, 0f, z + i * step));
 	}
 
-	// An alien path from a to b (fragment space) in the fragment; the path takes its alien from the
-	// pool when the fragment comes into use.
+	// An alien path from a to b (fragment space) in the fragment's content; the path takes its alien
+	// from the pool when the fragment streams it in.
 	public static void Aliens(MapFragment f, Vector3 a, Vector3 b)
 	{
-		AlienWaypoints aw = Kit.Add<AlienWaypoints>("AlienPath", f.transform);
+		AlienWaypoints aw = Kit.Prefab("AlienPath").AddComponent<AlienWaypoints>();
+		Place(f, aw.gameObject, Vector3.zero);
 		aw.waypoints = new Transform[2];
 		for (int i = 0; i < 2; i++) {
 			aw.waypoints[i] = Kit.Obj("Waypoint" + i, aw.transform).transform;

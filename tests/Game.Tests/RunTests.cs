@@ -55,8 +55,20 @@ public class RunTests
 		return cond();
 	}
 
+	// On the track seeded 20, runs through its first crossroads and swipes the flock back to the
+	// centre line of the branch taken, as a player keeps it on the track.
+	static void ThroughCrossroads(Play p)
+	{
+		Assert.True(WaitFor(p, () => MapGenerator.Instance.Current.name == "Crossroads(Clone)", 15));
+		for (int i = 0; i < 100 && MapGenerator.Instance.Current.name == "Crossroads(Clone)"; i++)
+			p.Do("wait 0.1");
+		for (int i = 0; i < 10 && Mathf.Abs(Centre - X) > 4f; i++)
+			p.Do(Centre > X ? "swipe 400 240 420 240 0.1" : "swipe 400 240 380 240 0.1", "wait 0.5");
+	}
+
 	static Raj Raj { get { return global::Raj.Instance; } }
 	static float X { get { return Raj.mc.mover.transform.position.x; } }
+	static float Centre { get { return (SplineMover.leftX + SplineMover.rightX) / 2f; } }
 	static List<Bogyo> Heroes { get { return Raj.boids.Where(b => b.character.isHero).ToList(); } }
 
 	static void KillHeroes()
@@ -191,9 +203,12 @@ public class RunTests
 	{
 		string[] timers = { "ShieldTime", "MagnetTime", "RocketTime", "ShootTime" };
 		using (Play p = Player()) {
+			Gamelogic.random = new System.Random(20);
 			Begin(p);
 			string ability = Shown(p, "AbilityButton");
 			Assert.Equal(Raj.boids[0].character.pickupAbility.ToString(), ability);
+			ThroughCrossroads(p);
+			Assert.Equal("0", p.Stat("AllTimePowerUps"));
 			string timer = null;
 			Assert.True(WaitFor(p, () => (timer = timers.FirstOrDefault(t => Shown(p, t) != null)) != null, 30));
 			Assert.Equal("1", p.Stat("AllTimePowerUps"));
@@ -219,13 +234,17 @@ public class RunTests
 	public void R6_BugsKillAliensForScoreAndGoldenAliensGiveCoins()
 	{
 		using (Play p = Player()) {
+			Gamelogic.random = new System.Random(20);
 			Begin(p, "GoldenAlien");
 			int picked = 0;
 			Gamelogic.Instance.OnCoinPicked += t => { if (t == Coin.eCoinType.coin) picked++; };
-			Assert.True(WaitFor(p, () => int.Parse(p.Stat("SessionAliensKilled")) >= 3, 40));
-			int killed = int.Parse(p.Stat("SessionAliensKilled"));
-			Assert.True(int.Parse(p.Stat("SessionScore")) >= 4 * killed + 16);
-			Assert.True(int.Parse(p.Stat("SessionCoins")) > picked);
+			ThroughCrossroads(p);
+			int before = int.Parse(p.Stat("SessionAliensKilled")), score = int.Parse(p.Stat("SessionScore")), coins = int.Parse(p.Stat("SessionCoins"));
+			picked = 0;
+			Assert.True(WaitFor(p, () => int.Parse(p.Stat("SessionAliensKilled")) >= before + 3, 30));
+			int killed = int.Parse(p.Stat("SessionAliensKilled")) - before;
+			Assert.True(int.Parse(p.Stat("SessionScore")) - score >= 4 * killed + 16);
+			Assert.True(int.Parse(p.Stat("SessionCoins")) - coins > picked);
 		}
 	}
 

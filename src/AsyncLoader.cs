@@ -32,7 +32,7 @@ public class AsyncLoader : MonoBehaviour
     {
         async = Application.LoadLevelAsync("MapGeneratorTest");
         // With activation held, Unity stops progress at 0.9 and isDone stays false until
-        // ActivateScene allows it.
+        // ActivateScene allows it; Update takes 0.9 as ready.
         async.allowSceneActivation = false;
 
         yield return async;
@@ -45,7 +45,7 @@ public class AsyncLoader : MonoBehaviour
         {
             progress = async.progress;
 
-            if (async.isDone)
+            if (async.isDone || async.progress >= 0.9f)
             {
                 isSceneReadyToActivate = true;
                 progress = 1;

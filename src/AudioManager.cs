@@ -245,8 +245,8 @@ public class AudioManager : MonoBehaviour
 		instance.stop(sfx);
 	}
 	void stop(SFX sfx){
-		// Going backwards keeps RemoveAt from skipping entries. Only update channels and pending
-		// delays are stopped; simple channels play to their end.
+		// Going backwards keeps RemoveAt from skipping entries. Only update channels (paused ones
+		// too) and pending delays are stopped; simple channels play to their end.
 		for(int i=delayingEffects.Count-1;i>=0;i--){
 			if(delayingEffects[i].sfx==sfx){
 				delayingEffects.RemoveAt(i);
@@ -259,6 +259,14 @@ public class AudioManager : MonoBehaviour
 				emptyChannels.Add(updateChannels[i].channel);
 				updateChannels[i].channel.Stop();
 				updateChannels.RemoveAt(i);
+			}
+		}
+		
+		for(int i=pausedChannels.Count-1;i>=0;i--){
+			if(pausedChannels[i].sfx==sfx){
+				emptyChannels.Add(pausedChannels[i].channel);
+				pausedChannels[i].channel.Stop();
+				pausedChannels.RemoveAt(i);
 			}
 		}
 	}

@@ -12,7 +12,7 @@ public class CharacterSelector : MonoBehaviour
     public static int[] heroIDsUnlockOrder = { 1, 4, 0, 2 };
     private enum eMode { none, mainMenu, upgradeMenu }
 
-    private static bool firstShow = false;
+    private static bool firstShow = true;
 
     public Character[] CharactersPrefabs;
     public Mesh[] highPolyMeshes;

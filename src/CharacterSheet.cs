@@ -135,6 +135,7 @@ public class CharacterSheet : MonoBehaviour
 		gameObject.SetActive(true);
 		scrollList.gameObject.SetActive(false);
 		this.c = c;
+		Characters = CharacterSelector.Instance.Characters;
 		
 		var stats = CharacterStats.GetStats(c.ID);
 		buyBtn.gameObject.SetActive(stats.status == eCharacterStatus.inShop);

@@ -98,6 +98,8 @@ public class MysteryGUI : MonoBehaviour
 	{
 		gameObject.SetActive(false);
 		alienShake.SetActive(false);
+		foreach(GameObject g in gift_icons)
+			g.SetActive(false);
 	}
 	
 	IEnumerator show(int mysteryBoxLevel, bool heroUnlocked)

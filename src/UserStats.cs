@@ -80,8 +80,8 @@ public static class UserStats
 	public static void LoadStats ()
 	{
 		BestScore = PlayerPrefs.GetInt ("BestScore", 0);
-		Coins = PlayerPrefs.GetInt ("Coins", 100100100);
-		Gems = PlayerPrefs.GetInt ("Gems", 100100100);
+		Coins = PlayerPrefs.GetInt ("Coins", 0);
+		Gems = PlayerPrefs.GetInt ("Gems", 0);
 		BestBugsSaved = PlayerPrefs.GetInt ("BestBugsSaved", 0);
 		BestDistance = PlayerPrefs.GetFloat ("BestDistance", 0);
 		TotalSessionTime = PlayerPrefs.GetFloat ("TotalSessionTime", 0);

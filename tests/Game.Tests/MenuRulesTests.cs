@@ -20,7 +20,7 @@ public class MenuRulesTests
 	[Fact]
 	public void TeamHoldsOneToThreeHeroesWithALeader()
 	{
-		using (Play p = new Play("Bug0_STATUS", 1, "Bug2_STATUS", 1)) {
+		using (Play p = new Play(Play.Returning("Bug0_STATUS", 1, "Bug2_STATUS", 1))) {
 			p.Do("wait 0.1");
 			TeamPanel team = TeamPanel.Instance;
 			Assert.True(team.Equip(Hero(0)));

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 // The menu jobs M1-M13 and X1, played through the host's typed commands. A fresh game starts with
-// the scripts' first-launch stats: Buzz (hero 1) unlocked at once and leading, Scout (3) behind.
+// Scout (hero 3) alone, no coins and no gems; most cases seed a returning player (Play.Returning).
 public class MenuTests
 {
 	// The screen a tap on button opens once the main menu has come up.
@@ -37,12 +37,21 @@ public class MenuTests
 			Assert.Contains("sound menu_music", s);
 			Assert.Contains("sound nature", s);
 		}
+		// a first launch: no coins or gems yet; the intro camera move plays before the GUI comes up
+		using (Play p = new Play()) {
+			p.Do("wait 0.5");
+			Assert.True(CharacterSelector.Instance.camAnim.isPlaying);
+			Assert.False(CharacterSelector.Instance.guiCamera.enabled);
+			Assert.Contains("button CoinsBtn \"0\"", p.Do("wait 2", "show"));
+			Assert.Equal("0", p.Stat("Gems"));
+			Assert.True(CharacterSelector.Instance.guiCamera.enabled);
+		}
 	}
 
 	[Fact]
 	public void M2_CarouselButtonsAndSwipeChangeTheShownHero()
 	{
-		using (Play p = new Play("Bug0_STATUS", 1)) {
+		using (Play p = new Play(Play.Returning("Bug0_STATUS", 1))) {
 			string s = p.Do("wait 1", "show");
 			Assert.Contains("label HeroNameLbl \"Buzz\"", s);
 			Assert.Contains("button EquipBtn \"Unequip\"", s);
@@ -71,7 +80,7 @@ public class MenuTests
 	[Fact]
 	public void M3_TeamEquipLeaderFullTeamAndLastHero()
 	{
-		using (Play p = new Play("Bug0_STATUS", 1, "Bug2_STATUS", 1, "Bug0_boosters", "scoreMultiplier:4")) {
+		using (Play p = new Play(Play.Returning("Bug0_STATUS", 1, "Bug2_STATUS", 1, "Bug0_boosters", "scoreMultiplier:4"))) {
 			string s = p.Do("wait 1", "tap NextBtn", "wait 1", "tap EquipBtn", "show");
 			Assert.Contains("label EquipInfoLbl \"Hopper in team now!\"", s);
 			Assert.Contains("label TeamMultiLbl \"x2\"", s);
@@ -119,7 +128,7 @@ public class MenuTests
 	[Fact]
 	public void M5_HeroRoomUpgradesSlidesAndGoesBack()
 	{
-		using (Play p = new Play("Coins", 700)) {
+		using (Play p = new Play(Play.Returning("Coins", 700))) {
 			string s = Open(p, "HeroRoomBtn");
 			Assert.Contains("label SkillNameLbl \"Rocket Time\"", s);
 			Assert.Contains("label SkillLevelLbl \"Level 0/5\"", s);
@@ -139,13 +148,22 @@ public class MenuTests
 
 			BackToMain(p, "tap ShopExitBtn", "wait 1", "tap SheetBackBtn", "wait 1");
 		}
+		// back while the camera still moves in, on the room's first opening
+		using (Play p = new Play()) {
+			string s = p.Do("wait 1", "tap HeroRoomBtn", "key Escape", "wait 1");
+			Assert.DoesNotContain("Error", s);
+			BackToMain(p);
+		}
 	}
 
 	[Fact]
 	public void M6_BoosterMenuBuysDiscardsAndStartsTheRun()
 	{
 		using (Play p = new Play("settings_tutorial", 0, "Coins", 1500)) {
-			string s = p.Do("wait 1", "tap PlayBtn", "wait 1", "tap HeadStartBtn", "show");
+			p.Do("wait 1");
+			Assert.True(AsyncLoader.Instance.isSceneReadyToActivate);
+			Assert.Equal(1f, AsyncLoader.Instance.progress);
+			string s = p.Do("tap PlayBtn", "wait 1", "tap HeadStartBtn", "show");
 			Assert.Contains("label HeadStartCountLbl \"1\"", s);
 			Assert.Contains("label HeadStartIcon \"Head Start\"", s);
 			Assert.Equal("500", p.Stat("Coins"));
@@ -228,7 +246,7 @@ public class MenuTests
 	[Fact]
 	public void M9_AchievementsAndFriendsSignInAndShowTheirUI()
 	{
-		using (Play p = new Play()) {
+		using (Play p = new Play("Gems", 50)) {
 			string s = p.Do("wait 1", "tap AchievementsBtn");
 			Assert.Contains("[Achievements]", s);
 			Assert.Contains(Achievements.UnlockAchievementIDsByCharacterID[1] + " 100%", s);
@@ -258,7 +276,7 @@ public class MenuTests
 	[Fact]
 	public void M11_BuyingALockedHeroIsRefused()
 	{
-		using (Play p = new Play()) {
+		using (Play p = new Play(Play.Returning())) {
 			string s = p.Do("wait 1", "tap NextBtn", "wait 1", "tap BuyHeroBtn", "wait 0.2", "show");
 			Assert.Contains("label HeroNameLbl \"Hopper\"", s);
 			Assert.Contains("sound error", s);
@@ -300,7 +318,7 @@ public class MenuTests
 	[Fact]
 	public void X1_StatsSettingsHeroesAndLevelsSurviveARestart()
 	{
-		using (Play p = new Play("settings_tutorial", 0, "Coins", 5000, "Bug0_STATUS", 1)) {
+		using (Play p = new Play(Play.Returning("settings_tutorial", 0, "Coins", 5000, "Bug0_STATUS", 1))) {
 			p.Do("wait 1", "tap SettingsBtn", "wait 1", "tap MusicBtn", "tap SettingsBackBtn", "wait 1",
 				"tap PlayBtn", "wait 1", "tap HeadStartBtn", "tap BoosterBackBtn", "wait 1",
 				"tap HeroRoomBtn", "wait 1", "tap UpgradeBtn", "tap SheetBackBtn", "wait 1",

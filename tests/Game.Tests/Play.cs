@@ -26,6 +26,17 @@ public sealed class Play : IDisposable
 		Restart();
 	}
 
+	// A returning player's seed: Buzz (hero 1) leading, Scout (3) behind, Shell (4) the next to
+	// unlock; then the given pairs.
+	public static object[] Returning(params object[] seed)
+	{
+		object[] team = { "Bug1_STATUS", 2, "Bug3_STATUS", 3, "nextUnlockingHeroID", 4 };
+		object[] all = new object[team.Length + seed.Length];
+		team.CopyTo(all, 0);
+		seed.CopyTo(all, team.Length);
+		return all;
+	}
+
 	// Quits the program (if running) and starts it again on the same prefs file.
 	public string Restart()
 	{

@@ -122,7 +122,7 @@ public class ResultsTests
 	[InlineData("HeroRoomBtn", "SheetBackBtn")]
 	public void S4_ButtonsLoadTheMenuAtTheirScreen(string button, string shownThen)
 	{
-		using Play p = Ended(score: 100);
+		using Play p = Ended(score: 100, seed: Play.Returning());
 		p.Do("wait 1");
 		Assert.Null(Shown(p, shownThen));
 		p.Do("tap " + button, "wait 1");
@@ -163,6 +163,11 @@ public class ResultsTests
 		Assert.Contains("sound counting muted\n", p.Do("wait 0.2", "show"));
 		Assert.Contains("sound counting muted\n", p.Do("wait 0.3", "show"));
 		Assert.DoesNotContain("sound counting", p.Do("wait 1", "show"));
+		// a sound stopped while paused stays stopped on resume
+		using Play q = Ended(score: 500);
+		Assert.Contains("sound counting\n", q.Do("wait 0.2", "show"));
+		q.Output(() => { AudioManager.Pause(true); AudioManager.Stop(AudioManager.SFX.counting); AudioManager.Pause(false); });
+		Assert.DoesNotContain("sound counting", q.Do("show"));
 	}
 
 	[Fact]

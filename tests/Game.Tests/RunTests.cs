@@ -7,10 +7,12 @@ using Xunit;
 // run rests on. The track is drawn from Gamelogic.random, seeded here so every run is the same.
 public class RunTests
 {
-	// A returning player (tutorial done unless the seed says otherwise) on a fixed track.
+	// A returning player (tutorial done unless the seed says otherwise; Buzz leading, Scout behind,
+	// coins to spend) on a fixed track.
 	static Play Player(params object[] seed)
 	{
-		List<object> s = new List<object>(seed);
+		List<object> s = new List<object>(Play.Returning("Coins", 100000));
+		s.AddRange(seed);
 		if (!s.Contains("settings_tutorial"))
 			s.AddRange(new object[] { "settings_tutorial", 0 });
 		Play p = new Play(s.ToArray());

@@ -35,7 +35,7 @@ public class AccSpring : MonoBehaviour {
     {
       // eulerAngles gives 0..360; mapping to -180..180 lets the restoring term push toward zero
       // from either side.
-      float angle = segments[i].eulerAngles.z;
+      float angle = segments[i].localRotation.eulerAngles.z;
       if (angle > 180)
         angle -= 360;
 

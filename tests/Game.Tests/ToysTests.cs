@@ -47,6 +47,7 @@ public class ToysTests
 		Assert.True(auto.position.z > auto0.z + 3f && auto.position.y < auto0.y - 3f);
 		Assert.True(Angle(auto.forward, raj.position - auto.position) < 1f);
 		Assert.InRange(acc.segments[0].localRotation.eulerAngles.z, 0.001f, 1f);
+		Assert.Equal(acc.segments[0].localRotation.eulerAngles.z, acc.segments[2].localRotation.eulerAngles.z, 3);
 
 		FixedCam fc = Find("FixedCam").GetComponent<FixedCam>();
 		Assert.True(fc.shake && !fc.animation.isPlaying);

@@ -52,11 +52,11 @@ public class SinSpring2 : MonoBehaviour {
 	void Update () {
     // init motion
     if (Input.GetKeyDown(KeyCode.Alpha0)) {
-      // Must run before the push key is used, since it creates the lists every motion method uses.
+      // Creates the lists every motion method uses; the push key does nothing before it.
       InitMoveRandom();
     }
 
-    if (Input.GetKeyDown(KeyCode.Alpha1)) {
+    if (moveRandomInited && Input.GetKeyDown(KeyCode.Alpha1)) {
       pushInOneDirection(Vector3.up);
     }
   

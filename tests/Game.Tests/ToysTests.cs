@@ -34,6 +34,7 @@ public class ToysTests
 		Assert.Equal(-25f, shadow.position.y, 3);
 		Assert.Equal((-25f - rope.position.y) / -25f, shadow.localScale.x, 3);
 		Assert.Equal(0f, Tilt(ss.segments[3]));
+		Assert.DoesNotContain("Error", p.Do("key Alpha1"));
 		p.Do("key Space", "key Alpha0", "wait 0.2");
 		Assert.True(Tilt(ss.segments[3]) > 1f);
 		Quaternion sway = ss2.rootSegment.localRotation;

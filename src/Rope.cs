@@ -32,9 +32,9 @@ public class Rope : MonoBehaviour {
     Vector3 weightF = -Vector3.up * 10 * mass;
 
     // friction
-    Vector3 fricF = weightF;
+    Vector3 fricF = -velo * friction;
 
-    var acc = fricF;
+    var acc = dif.normalized * springF + weightF + fricF;
 
     velo += acc* Time.deltaTime;
     transform.position += velo * Time.deltaTime;
@@ -45,6 +45,7 @@ public class Rope : MonoBehaviour {
     float dist = dif.magnitude;
     if (dist > maxDist) {
       dif = dif.normalized * maxDist;
+      velo -= Vector3.Dot(velo, dif.normalized) * dif.normalized;
     }
 
     transform.position = root.position - dif;

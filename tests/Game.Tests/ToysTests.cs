@@ -33,6 +33,9 @@ public class ToysTests
 		Assert.True(Vector3.Distance(hook.position + new Vector3(0f, -10.5f, 0f), rope.position) < 0.5f);
 		Assert.Equal(-25f, shadow.position.y, 3);
 		Assert.Equal((-25f - rope.position.y) / -25f, shadow.localScale.x, 3);
+		rope.position = hook.position + new Vector3(0f, -5f, 0f);
+		p.Do("wait 0");
+		Assert.InRange(hook.position.y - 5f - rope.position.y, 0.5f, 2f);
 		Assert.Equal(0f, Tilt(ss.segments[3]));
 		Assert.DoesNotContain("Error", p.Do("key Alpha1"));
 		p.Do("key Space", "key Alpha0", "wait 0.2");

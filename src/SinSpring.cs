@@ -45,7 +45,7 @@ public class SinSpring : MonoBehaviour {
       // strength.
       float swingDeg = strength * 
         Mathf.Lerp(bottomAngle, topAngle, (float)i / (float)(segments.Length-1)) * 
-        Mathf.Sin(speed * pi2 * t);
+        Mathf.Sin(actualSpeed * pi2 * t);
       segments[i].localRotation = Quaternion.Euler(segments[i].localRotation.eulerAngles.x, 
         segments[i].localRotation.eulerAngles.y, swingDeg);
     }

@@ -168,10 +168,10 @@ public class SinSpring2 : MonoBehaviour {
     var r = Quaternion.AngleAxis(maxRot, v3);
 
     globalDir = -r.eulerAngles;
-    if (globalDir.x > 180)
-      globalDir.x = 360 - globalDir.x;
-    if (globalDir.z > 180)
-      globalDir.z = 360 - globalDir.z;
+    if (globalDir.x < -180)
+      globalDir.x += 360;
+    if (globalDir.z < -180)
+      globalDir.z += 360;
     globalDir.x = Mathf.Clamp(globalDir.x, -maxRot, maxRot);
     globalDir.z = Mathf.Clamp(globalDir.z, -maxRot, maxRot);
 

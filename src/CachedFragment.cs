@@ -19,7 +19,7 @@ public sealed class CachedFragment : Teleporter, IMapFragment {
 
   /// <summary>
   /// firstVisible is the last index spawned (-1 means none) and lastVisible is the first index not
-  /// yet recycled. Both only move forward until OnRecreated resets them.
+  /// yet recycled. Both only move forward until OnRecreated or Reload resets them.
   /// </summary>
   private int firstVisible = -1;
   private int lastVisible = 0;
@@ -51,7 +51,7 @@ public sealed class CachedFragment : Teleporter, IMapFragment {
           while (oldInstanceRoot.transform.childCount > 0) {
             DestroyImmediate(oldInstanceRoot.transform.GetChild(0).gameObject);
           }
-          DestroyImmediate(oldInstanceRoot);
+          DestroyImmediate(oldInstanceRoot.gameObject);
         }
 
         instantiatedRoot = new GameObject("Instance Root");
@@ -157,6 +157,7 @@ public sealed class CachedFragment : Teleporter, IMapFragment {
 
   #region public methods
   public void SetInstance(int idx, GameObject prefab, Vector3 pos, Quaternion ori, Vector3 scale) {
+    while (Instances.Count <= idx) Instances.Add(null);
     if (!prefab) {
       Instances[idx] = null;
       return ;
@@ -167,7 +168,6 @@ public sealed class CachedFragment : Teleporter, IMapFragment {
     obj.transform.localRotation = ori;
     obj.transform.localScale = scale;
 
-    while (Instances.Count <= idx) Instances.Add(null);
     Instances[idx] = obj;
   }
 
@@ -197,6 +197,9 @@ public sealed class CachedFragment : Teleporter, IMapFragment {
 
   public void Reload(bool safeToUsePool = true) {
     ClearInstances(safeToUsePool, false);
+    // Decorations stream in again from the first entry.
+    firstVisible = -1;
+    lastVisible = 0;
   }
 
   public bool IsVisible(Camera cam) {

@@ -109,6 +109,21 @@ public class RunTests
 			Assert.True(int.Parse(p.Stat("TeleportCount")) >= 1);
 			Assert.True(maxZ < 2100f);
 			Assert.All(Raj.boids, b => Assert.InRange(b.transform.position.z - Raj.transform.position.z, -40f, 40f));
+
+			// the piece under the flock reloaded after its decorations came in; a piece ahead with
+			// an empty entry (a missing prefab)
+			System.Func<CachedFragment> here = () => MapGenerator.Instance.Current.GetComponent<CachedFragment>();
+			System.Func<CachedFragment> coming = () => (CachedFragment)MapGenerator.Instance.LastGeneratedFragment;
+			Assert.True(WaitFor(p, () => here().Instances.Count > 0 && coming().Prefabs.Count > 1 && coming().Instances.Count == 0, 20));
+			CachedFragment empty = coming();
+			empty.Prefabs = new List<GameObject>(empty.Prefabs);
+			empty.Prefabs[0] = null;
+			here().Reload();
+			string log = "";
+			for (int i = 0; i < 15 && empty.Instances.Count < 2; i++)
+				log += p.Do("wait 1");
+			Assert.DoesNotContain("Exception", log);
+			Assert.True(empty.Instances.Count > 1 && empty.Instances[0] == null);
 		}
 	}
 

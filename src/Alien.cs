@@ -540,6 +540,7 @@ public class Alien : IResetable
 
         bowlingMoveUpdating = false;
         PrefabPool.Push( Gamelogic.Instance.bowlingBallPrefab, bowlingBallInstance );
+        bowlingBallInstance = null;
     }
 
     private void killAlien( bool byBug )

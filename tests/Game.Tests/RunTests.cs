@@ -551,6 +551,15 @@ public class RunTests
 			p.Do("wait 1.2");
 			Assert.False(ahead.collider.enabled);
 			Assert.Equal("2", p.Stat("SessionAliensKilled"));
+
+			// its ball back in the pool and taken by another alien, a recentring of the world
+			// leaves that ball to its new alien
+			Bowling.BowlingInUse = false;
+			p.Do("wait 3.5");
+			GameObject ball = PrefabPool.Pop(Gamelogic.Instance.bowlingBallPrefab, null);
+			Vector3 at = ball.transform.position;
+			ahead.OnTeleport(new Vector3(0f, 0f, 2000f));
+			Assert.Equal(at, ball.transform.position);
 		}
 	}
 

@@ -19,7 +19,7 @@ public class Mine : IResetable {
             boom = true;
             if (Shield.ShieldOn) {
                 PickupManager.Instance.OnKillingTrapTriggered(col, gameObject, shieldTimePenalty);
-                // Later shielded hits on this instance pass a penalty of 0.
+                // Spent for this planting; OnRecreated restores it.
                 shieldTimePenalty = 0;
                 StartCoroutine(flyAway());
             } else {
@@ -106,6 +106,7 @@ public class Mine : IResetable {
         mineIdle.Stop();
         boom = false;
         flyingAway = false;
+        shieldTimePenalty = 0.5f;
     }
 
     public override void OnRecycled() {

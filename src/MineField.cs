@@ -50,6 +50,11 @@ public class MineField : MonoBehaviour {
             return;
         }        
 
+        if (!MineFieldsEnabled) {
+            this.gameObject.SetActive(false);
+            return;
+        }
+
         if (brothers.Count != 0) {
             for (var i = 0; i < brothers.Count; ++i) {
                 if (MineFieldsEnabled) {

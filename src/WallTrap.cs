@@ -18,8 +18,8 @@ public class WallTrap : MonoBehaviour {
 			Vector3 localEnemyPos = transform.InverseTransformPoint(col.transform.position);
 			float teleportForward = 0.0f;
 			// Distance from the enemy to the back face of the box. With halfSizeZ 2 and local z
-			// 0.5, the enemy is pushed 2.5 back along -forward.
-			teleportForward = localEnemyPos.z + halfSizeZ;
+			// 0.5, the enemy is pushed 2.5 local units, times the z scale, back along -forward.
+			teleportForward = (localEnemyPos.z + halfSizeZ) * transform.lossyScale.z;
 			col.transform.position = col.transform.position - transform.forward * teleportForward;
 			Bogyo boggy = col.GetComponent<Bogyo>();
 			boggy.killBogyoIfNotVisible();

@@ -102,6 +102,17 @@ public class TrapTests
 			Assert.Equal(0, Dead(flock));
 			Assert.True(Object.FindObjectsOfType<Mine>().Length > 0);
 		}
+		using (Play p = Run()) {	// mine fields switched off: a field with no sibling field stands down too
+			MineField.MineFieldsEnabled = false;
+			try {
+				MineField field = Trap<MineField>(new GameObject("Laid").transform, Ahead(0f, 250f));
+				p.Do("wait 0.2");
+				Assert.False(field.gameObject.activeSelf);
+			}
+			finally {
+				MineField.MineFieldsEnabled = true;
+			}
+		}
 		using (Play p = Run()) {	// the laser takes a running bug that comes into its reach
 			Dive(p);
 			List<Bogyo> flock = Raj.boids.ToList();
@@ -212,6 +223,16 @@ public class TrapTests
 			p.Do("wait 1.5");
 			Assert.Equal(0, Dead(flock));
 			Assert.All(flock, b => Assert.True(b.transform.position.z > wall.transform.position.z));
+		}
+		using (Play p = Run()) {	// four times as deep, it holds them at its own back face
+			List<Bogyo> flock = Raj.boids.ToList();
+			WallTrap wall = Trap<WallTrap>(null, Ahead(0f, 60f));
+			wall.transform.localScale = new Vector3(1f, 1f, 4f);
+			p.Do("wait 0.8");
+			float back = wall.transform.position.z - 8f;
+			List<Bogyo> held = flock.Where(b => b.isAlive && Mathf.Abs(b.transform.position.z - back) < 20f).ToList();
+			Assert.True(held.Count >= 3);
+			Assert.All(held, b => Assert.InRange(b.transform.position.z - back, 0f, 5f));
 		}
 	}
 

@@ -358,7 +358,7 @@ public class MoverController : MonoBehaviour
 	}
 	
 	public void RemoveCurse(Curses curse) {
-		CurrentCurses ^= curse;
+		CurrentCurses &= ~curse;
 	}
 	
 	public bool HasCurse(Curses curse) {

@@ -66,7 +66,7 @@ public class ToysTests
 	}
 
 	[Fact]
-	public void X4_CursesToggle_LaserTargetsAndFreesAFlyingBug()
+	public void X4_CursesAreAddedAndRemoved_LaserTargetsAndFreesAFlyingBug()
 	{
 		using Play p = Run();
 		MoverController mc = Raj.Instance.GetComponent<MoverController>();
@@ -76,8 +76,9 @@ public class ToysTests
 		Assert.True(mc.HasCurse(Curses.InvertedControl | Curses.SlowControl));
 		mc.RemoveCurse(Curses.InvertedControl);
 		Assert.False(mc.HasCurse(Curses.InvertedControl));
+		mc.RemoveCurse(Curses.InvertedControl);
 		mc.RemoveCurse(Curses.SlowControl);
-		Assert.True(mc.HasCurse(Curses.SlowControl));
+		Assert.False(mc.HasCurse(Curses.InvertedControl | Curses.SlowControl));
 
 		Laser laser = new GameObject("TestLaser").AddComponent<Laser>();
 		laser.pivot = laser.transform;

@@ -36,7 +36,7 @@ public class CoinSegment : MonoBehaviour
 		// Surplus coins are removed from the end of the child list.
 		while (oldCoins.Count > count)
 		{
-			Destroy(oldCoins[oldCoins.Count-1].gameObject);
+			DestroyImmediate(oldCoins[oldCoins.Count-1].gameObject);
 			oldCoins.RemoveAt(oldCoins.Count-1);
 		}
 		

@@ -40,7 +40,8 @@ public class Food : IResetable
     Vector3 velo;
     void Awake()
     {       
-        OnCreated();
+        // ExecuteInEditMode also runs this in the editor, where no character may be spawned.
+        if (Application.isPlaying) OnCreated();
         visualAnimation.cullingType = AnimationCullingType.BasedOnRenderers;
         cube = transform.GetChild(0);
     }
